@@ -7,16 +7,9 @@ using System;
 using System.ArrayExtensions;
 using System.Security.Cryptography.X509Certificates;
 
-public class RequestData
-{
-    public string api;
-    public Hashtable data;
-    public Action<string> onComplete;
-}
-
 public class APIManager : MonoBehaviour
 {
-    public const string APIURI = "http://game-api.example:8088";
+    public static readonly string APIURI = Environment.GetEnvironmentVariable("GAME_API_URI") ?? "http://game-api.example:8088";
     public const string APIROOT = "/api3/";
     public const string API_FORMAT = "/index/format/jsonwenee";
 

@@ -39,10 +39,10 @@ public class ActionMove : MonoBehaviour, ISaveRestore
     void Start()
     {
         GameManager.instance.restoreObject.Add(this);
-        SaveStatus();
-        // Velocity is set after SaveStatus, so the saved velocity is the body's value before this
-        // start-up velocity.
+        // The start-up velocity is set before SaveStatus, so the saved state moves and a retry
+        // starts the mover again.
         rig2d.velocity = direction * speed;
+        SaveStatus();
         if (isAutoRotateModel && model)
         {
             if (direction.x > 0)

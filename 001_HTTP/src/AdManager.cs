@@ -838,7 +838,7 @@ public class AdManager : MonoBehaviour
     IEnumerator Start()
     {
         // Each SDK is initialized on its own frame, in the order AdMob, InMobi, AdColony, Vungle,
-        // Tapjoy, Tnk.
+        // Tapjoy, Tnk, Unity Ads.
         var t = Time.realtimeSinceStartup;
         InitAdmob();
         yield return null;
@@ -859,6 +859,10 @@ public class AdManager : MonoBehaviour
 
         t = Time.realtimeSinceStartup;
         initTnk();
+        yield return null;
+
+        t = Time.realtimeSinceStartup;
+        initUnityAD();
         yield return null;
 
         while (Application.isPlaying)
@@ -1094,6 +1098,9 @@ public class AdManager : MonoBehaviour
     public enum UVAResultCode
     {
         Success = 0,
-        Fail = 1
+        Fail = 1,
+        Finished = Success,
+        Failed = Fail,
+        Skipped = 2
     }
 }

@@ -841,8 +841,8 @@ public class CharControl : MonoBehaviour
 					else
 					{
 						// Bounces away from the wall by setting x speed to plus or minus 1 after
-						// the next physics step.
-						bounceHori = Mathf.Sign(collision.contacts[0].normal.x);
+						// the next physics step, along this contact's own normal.
+						bounceHori = Mathf.Sign(collision.contacts[i].normal.x);
 						keypanic = 0.2f;
 
 						save_h = h;

@@ -809,7 +809,7 @@ public class FacebookManager
 
 							PlayerData.currentRequests.Add(fbrequest);
 							//최근 업데이트보다 새로운 업데이트가 있으면 뉴가 됨.
-							if (PlayerData.lastRequestDate > createTime)
+							if (PlayerData.lastRequestDate < createTime)
 							{
 								PlayerData.lastRequestDate = createTime;
 								PlayerData.isNewGift = true;

@@ -235,6 +235,17 @@ public class PlayerData
 		set{_checkDailyChanceTime = value;}
 	}
 
+	public static bool isEveryPlay{
+		get
+		{
+			return PlayerPrefs.GetInt("EVERYPLAY",0) == 1;
+		}
+		set{
+			int v = value == true ? 1: 0;
+			PlayerPrefs.SetInt("EVERYPLAY", v);
+		}
+	}
+
 	public static bool isViewYouTube{
 		get
 		{

@@ -43,7 +43,7 @@ public class TestStoreAsset : IStoreAssets {
 			if (d.Item_type == ITEM_TYPE.GOLD) {
 				reward_type = CURRENCY_GOLD_ITEM_ID;
 			} else if (d.Item_type == ITEM_TYPE.STAMP) {
-				if (d.Reward_type == REWARD_DIV.NORMAL) {
+				if (d.Reward_type == REWARD_TYPE.NORMAL) {
 					reward_type = CURRENCY_STAMP_ITEM_ID;
 				} else {
 					reward_type = CURRENCY_STAMP_PREMIUM_ITEM_ID;

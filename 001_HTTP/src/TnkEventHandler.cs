@@ -5,7 +5,7 @@ using TnkAd;
 /// <summary>
 /// Static hooks that pass Tapjoy offerwall callbacks on to whoever has registered for them.
 /// </summary>
-public class TnkEventHandler : EventHandler
+public class TnkEventHandler : TnkAd.EventHandler
 {
 	#region StaticParts
 

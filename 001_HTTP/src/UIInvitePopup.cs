@@ -6,6 +6,7 @@ using EnhancedUI.EnhancedScroller;
 using UnityEngine.EventSystems;
 using EventDelegate = UnityEngine.EventSystems.EventTrigger.TriggerEvent;
 using TMPro;
+using Facebook.Unity;
 using System.Collections.Generic;
 
 /// <summary>

@@ -79,7 +79,7 @@ public class UILoadingPopup : MonoBehaviour
         }
     }
 
-    public static void SetComplete(string message, bool isSuccess)
+    public static void SetComplete(string message, bool isSuccess = true)
     {
         instance.btnOK.interactable = true;
         instance.btnClose.interactable = true;

@@ -273,7 +273,7 @@ public class UIMainControl : MonoBehaviour
 
     void onExecObtainDirector(Transform target, Vector3 startPos, Vector3 endPos, Action onFinish, Action<float> onUpdate)
     {
-        CommonObtainDirector.Instance.StartGeneral(target, startPos, endPos, duration: 1, moveAcceleration: 15, onFinish: delegate ()
+        CommonObtainDirector.Instance.StartGeneral(target, startPos, endPos, period: 1, sphereRadius: 15, onComplete: delegate ()
         {
             // The icon goes back to the pool before onFinish runs. onFinish must not touch the
             // GameObject as a live effect.

@@ -245,7 +245,8 @@ public class UISummary : MonoBehaviour,IEnhancedScrollerDelegate {
 
         // 숨겨진챕터 계산
         bool dataChanged = false;
-        // -1 means no hidden chapter is unlocked.
+        // -1 means no hidden chapter is unlocked. The chapter open before is kept to tell a new one.
+        int prevOpenChapter = PlayerData.lastOpenChapter;
         PlayerData.lastOpenChapter = -1;
         // Runs before the loop reads Unlock_value.
         GameManager.CalcRequireStarHiddenStage(hiddenDataRaw);
@@ -258,7 +259,7 @@ public class UISummary : MonoBehaviour,IEnhancedScrollerDelegate {
                 PlayerData.lastOpenChapter = i;
 
                 // new Chapter
-                if (PlayerData.lastOpenChapter < i)
+                if (prevOpenChapter < i)
                 {
                     dataChanged = true;
                     PlayerData.isNewChapter = true;

@@ -595,7 +595,7 @@ public class WorldMap : MonoBehaviour
 	{
 		if(GameManager.needNewCharPopup)
 		{
-			UIMainControl.instance.OpenDialog(UIMainControl.DialogType.NEW_CHARACTER);
+			UIMainControl.instance.OpenDialog((int)DialogIndex.NEW_CHARACTER);
 		}
 		else if(GameManager.needNewHiddenStagePopup)
 		{

@@ -1,0 +1,9 @@
+// Scene 1's builder (intro).
+using UnityEngine;
+
+public static class IntroScene
+{
+	public static void Build()
+	{
+	}
+}

@@ -1,0 +1,16 @@
+// The start: `dotnet run --project host`, then one typed command a line (see README.md).
+using System;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		GameHost.Boot();
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			if (!GameHost.Execute(line)) break;
+		}
+		return 0;
+	}
+}

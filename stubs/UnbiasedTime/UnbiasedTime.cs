@@ -1,0 +1,10 @@
+// Stand-in for UnbiasedTime: the game's clock, DateTime.Now moved by a static offset that tests can set.
+using System;
+
+public class UnbiasedTime
+{
+    public static TimeSpan Offset = TimeSpan.Zero;
+    static readonly UnbiasedTime instance = new UnbiasedTime();
+    public static UnbiasedTime Instance { get { return instance; } }
+    public DateTime Now() { return DateTime.Now + Offset; }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Ionic.Zlib;
+using WEvent;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class LibraryTests
+{
+	static string Layer(params int[] gids)
+	{
+		var raw = new MemoryStream();
+		foreach (var g in gids) raw.Write(BitConverter.GetBytes(g), 0, 4);
+		return Convert.ToBase64String(ZlibStream.CompressBuffer(raw.ToArray()));
+	}
+
+	static string Map(string mapAttrs) =>
+		"<map " + mapAttrs + "><properties><property name=\"time\" value=\"30\"/></properties>" +
+		"<layer name=\"ground\" width=\"3\" height=\"2\"><properties><property name=\"speed\" value=\"3\"/></properties>" +
+		"<data encoding=\"base64\" compression=\"zlib\">" + Layer(0, 62, 0, 1, 1, 1) + "\n</data></layer>" +
+		"<objectgroup name=\"obj\"><object name=\"start\" gid=\"70\" x=\"48\" y=\"0\" width=\"48\" height=\"48\"><properties><property name=\"group\" value=\"2\"/></properties></object>" +
+		"<object x=\"0\" y=\"48\" width=\"10\" height=\"20\"/></objectgroup></map>";
+
+	[Fact]
+	public void ImportMapReadsLayersObjectsAndProperties()
+	{
+		var path = Path.GetTempFileName();
+		File.WriteAllText(path, Map("width=\"3\" height=\"2\" tilewidth=\"32\" tileheight=\"32\""));
+		var map = TileMapData.ImportMap(path);
+		Assert.Equal(3, map.width);
+		Assert.Equal(48, map.tilewidth);
+		Assert.Equal(new[] { 0, 62, 0, 1, 1, 1 }, map.layer[0].data);
+		Assert.Equal("speed:3", map.layer[0].properties.Single());
+		var objs = map.objectGroup[0].objects;
+		Assert.Equal(70, objs[0].tileID);
+		Assert.Equal("start", objs[0].name);
+		Assert.Equal("group:2", objs[0].properties.Single());
+		Assert.Equal(0, objs[1].tileID);
+		Assert.Null(objs[1].name);
+		Assert.Equal(20f, objs[1].tileRect.height);
+		Assert.Equal("time:30", map.properties.Single());
+	}
+
+	[Fact]
+	public void ImportMapWithoutAMapAttributeFails()
+	{
+		var path = Path.GetTempFileName();
+		File.WriteAllText(path, Map("width=\"3\" tilewidth=\"32\" tileheight=\"32\""));
+		Assert.ThrowsAny<Exception>(() => TileMapData.ImportMap(path));
+	}
+
+	[Fact]
+	public void EventListenersTakeArgumentsAndAreRemovedAndPersist()
+	{
+		var events = new WEventSystem<string>();
+		int sum = 0;
+		Action<int, int> add = (a, b) => sum += a + b;
+		events.AddEventListener("add", add);
+		events.AddEventListener("keep", () => sum += 100, true);
+		events.TriggerEvent("add", 2, 3);
+		Assert.Equal(5, sum);
+		Assert.ThrowsAny<Exception>(() => events.AddEventListener<string>("add", s => { }));
+		events.RemoveEventListener("add", add);
+		events.TriggerEvent("add", 2, 3);
+		Assert.Equal(5, sum);
+		Assert.False(events.Contains("add"));
+		events.Cleanup();
+		events.TriggerEvent("keep");
+		Assert.Equal(105, sum);
+	}
+
+	[Fact]
+	public void FormPartReadsAcrossTheHeaderAndContents()
+	{
+		var part = new HTTP.FormPart("f", "text/plain", "B", new MemoryStream(Encoding.ASCII.GetBytes("hello")));
+		int headerLength = (int)part.Length - 5;
+		var buffer = new byte[part.Length + 10];
+		int first = part.Read(buffer, 0, headerLength - 2);
+		int second = part.Read(buffer, first, 10);
+		Assert.Equal(headerLength - 2, first);
+		Assert.Equal(7, second);
+		Assert.Equal("hello", Encoding.ASCII.GetString(buffer, headerLength, 5));
+		Assert.StartsWith("\r\n--B\r\n", Encoding.ASCII.GetString(buffer, 0, 7));
+	}
+
+	[Fact]
+	public void ShuffleWithIndexRefKeepsTheIndexMapTrue()
+	{
+		var original = Enumerable.Range(0, 20).Select(i => "v" + i).ToList();
+		var list = new List<string>(original);
+		var map = list.ShuffleWithIndexRef();
+		for (int i = 0; i < list.Count; i++) Assert.Equal(original[map[i]], list[i]);
+		Assert.Empty(new List<int>().ShuffleWithIndexRef());
+	}
+}
