@@ -8,9 +8,10 @@ public class StartTests
 	{
 		Play.Start();
 		Assert.Equal(0, Application.loadedLevel);
-		GameHost.Wait(1.5f);
+		GameHost.Wait(1.9f);
 		Assert.Equal(0, Application.loadedLevel);
-		GameHost.Wait(1f);
+		Assert.True(Play.Until(() => Application.loadedLevel != 0));
 		Assert.Equal(1, Application.loadedLevel);
+		Assert.InRange(Time.time, 2f, 2.2f);
 	}
 }

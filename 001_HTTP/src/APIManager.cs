@@ -9,7 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 
 public class APIManager : MonoBehaviour
 {
-    public static readonly string APIURI = Environment.GetEnvironmentVariable("GAME_API_URI") ?? "http://game-api.example:8088";
+    public static string APIURI = Environment.GetEnvironmentVariable("GAME_API_URI") ?? "http://game-api.example:8088";
     public const string APIROOT = "/api3/";
     public const string API_FORMAT = "/index/format/jsonwenee";
 
@@ -34,6 +34,8 @@ public class APIManager : MonoBehaviour
         {
             if (!_instance) {
                 GameObject obj = new GameObject("_APIManager");
+                // Kept across scene loads, so a queued request is not dropped by a level change.
+                DontDestroyOnLoad(obj);
                 _instance = obj.AddComponent<APIManager>();
             }
             return _instance;
