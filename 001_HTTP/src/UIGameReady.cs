@@ -109,6 +109,10 @@ public class UIGameReady : MonoBehaviour, IDialog
         // Stages below 31 never allow skipping, whatever the branches above set.
         if (GameManager.currentLevelIdx + 1 < 31) skipStage.interactable = false;
 
+        // The chosen stage's missions, each with its star.
+        if (GameManager.currentDataIdx < 0)
+            for (int i = 0; i < mission.Length; i++) mission[i].SetMissionInfo(GameManager.currentLevelIdx, i);
+
         // The trigger name is built from the count, e.g. "star2" for two cleared missions.
         animStars.SetTrigger("star" + starCount);
 

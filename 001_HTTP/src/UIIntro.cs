@@ -55,6 +55,7 @@ public class UIIntro : MonoBehaviour
 		InitItemDataBase();
 		InitAchivement();
 		InitGooglePlay();
+		AdManager.Instance.Init();
 
 		bool isFacebookReady = false;
 		FacebookManager.Init(() =>

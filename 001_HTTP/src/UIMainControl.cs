@@ -194,15 +194,12 @@ public class UIMainControl : MonoBehaviour
 		// stage is picked. A stage therefore stays for 3 more visits after it is chosen.
 		if (PlayerData.instance.CurrentHiddenKeyLevel < 0)
 		{
-			if (PlayerData.instance.HiddenKeyShowCount == 0)
+			if (PlayerData.lastOpenChapter > -1)
 			{
-				if (PlayerData.lastOpenChapter > -1)
-				{
-					PlayerData.instance.HiddenKeyShowCount = 3;
-					// Random.Range(int, int) excludes the max, so the result is a valid index
-					// below levelStatusCount.
-					PlayerData.instance.CurrentHiddenKeyLevel = UnityEngine.Random.Range(0, PlayerData.instance.levelStatusCount);
-				}
+				PlayerData.instance.HiddenKeyShowCount = 3;
+				// Random.Range(int, int) excludes the max, so the result is a valid index
+				// below levelStatusCount.
+				PlayerData.instance.CurrentHiddenKeyLevel = UnityEngine.Random.Range(0, PlayerData.instance.levelStatusCount);
 			}
 		}
 		else
