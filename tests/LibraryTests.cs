@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Ionic.Zlib;
+using System.Net;
+using System.Threading;
+using IntervalTree;
 using WEvent;
 using Xunit;
 
@@ -95,5 +98,64 @@ public class LibraryTests
 		var map = list.ShuffleWithIndexRef();
 		for (int i = 0; i < list.Count; i++) Assert.Equal(original[map[i]], list[i]);
 		Assert.Empty(new List<int>().ShuffleWithIndexRef());
+	}
+
+	[Fact]
+	public void IntervalsCompareOverlapAndRejectAReversedRange()
+	{
+		var a = new Interval<int>(1, 3);
+		Assert.True(a.Overlaps(new Interval<int>(3, 5)));
+		Assert.False(a.Overlaps(new Interval<int>(4, 5)));
+		Assert.True(new Interval<int>(0, 5).Contains(a));
+		Assert.True(a.Contains(3));
+		var sorted = new List<Interval<int>> { new Interval<int>(1, 3), new Interval<int>(0, 9), new Interval<int>(1, 5) };
+		sorted.Sort();
+		Assert.Equal("<0, 9> <1, 5> <1, 3>", string.Join(" ", sorted));
+		Assert.Throws<ArgumentException>(() => new Interval<int>(2, 1));
+	}
+
+	[Fact]
+	public void LateUpdaterRunsQueuedActionsInTheLateUpdate()
+	{
+		Play.Start();
+		var got = new List<object>();
+		LateUpdaterArg1.Instance.AddAction(o => { got.Add(o); LateUpdaterArg1.Instance.AddAction(got.Add, "again"); }, "first");
+		Assert.Empty(got);
+		GameHost.Frame();
+		Assert.Equal(new object[] { "first", "again" }, got);
+	}
+
+	[Fact]
+	public void RequestSendsItsHeaderAndBodyAndARefusedOneSetsItsException()
+	{
+		var listener = new HttpListener();
+		int port = Server.ClosedPort();
+		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		listener.Start();
+		string header = null, body = null;
+		var serve = new Thread(() =>
+		{
+			var ctx = listener.GetContext();
+			header = ctx.Request.Headers["X-Test"];
+			body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+			var answer = Encoding.UTF8.GetBytes("pong");
+			ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+			ctx.Response.Close();
+		});
+		serve.Start();
+		var request = new HTTP.Request("post", "http://127.0.0.1:" + port + "/x", Encoding.UTF8.GetBytes("ping"));
+		request.AddHeader("X-Test", "yes");
+		request.Send();
+		while (!request.isDone) Thread.Sleep(5);
+		serve.Join();
+		listener.Stop();
+		Assert.Equal("yes", header);
+		Assert.Equal("ping", body);
+		Assert.Equal("pong", request.response.Text);
+
+		var refused = new HTTP.Request("post", "http://127.0.0.1:" + Server.ClosedPort() + "/x", new byte[0]);
+		refused.Send();
+		while (!refused.isDone) Thread.Sleep(5);
+		Assert.NotNull(refused.exception);
 	}
 }

@@ -15,3 +15,42 @@ public class StartTests
 		Assert.InRange(Time.time, 2f, 2.2f);
 	}
 }
+
+public class MainMenuStartTests
+{
+	static string Shown()
+	{
+		var o = new System.IO.StringWriter();
+		GameHost.Output = o;
+		GameHost.Show();
+		GameHost.Output = System.IO.TextWriter.Null;
+		return o.ToString();
+	}
+
+	[Fact]
+	public void TheStartReachesTheMainMenuWithAFreshSavesBalances()
+	{
+		Play.Start();
+		Assert.True(Play.Until(() => Application.loadedLevel == 2));
+		GameHost.Wait(3f);
+		var screen = Shown();
+		Assert.Contains("MoonstoneText: " + GameManager.DEFAULT_MOONSTONE, screen);
+		Assert.Contains("GoldText: " + GameManager.DEFAULT_GOLD, screen);
+		Assert.Contains("StampText: " + GameManager.DEFAULT_STAMP, screen);
+		Assert.Contains("Stage1/Label: Stage 1: open", screen);
+	}
+
+	[Fact]
+	public void TheAgreementShowsOneCellPerLine()
+	{
+		Play.Start();
+		Assert.True(Play.Until(() => Application.loadedLevel == 2));
+		GameHost.Wait(3f);
+		GameHost.Execute("click BtnSetting");
+		GameHost.Execute("click BtnTerms");
+		GameHost.Wait(0.5f);
+		var lines = Resources.Load<TextAsset>("agree1").text.Split('\n');
+		var cells = Object.FindObjectsOfType<UIAgreementCellView>();
+		Assert.Equal(lines.Length, cells.Length);
+	}
+}
