@@ -233,7 +233,14 @@ public static class IngameScene
 		result.txtClearTime = Label("MPClearTimeText", timePanel.transform, "--");
 		result.cellRankList = new UIRankMPCellView[8];
 		for (int i = 0; i < 8; i++)
-			result.cellRankList[i] = Node("Rank" + (i + 1), root, typeof(RectTransform)).AddComponent<UIRankMPCellView>();
+		{
+			var cell = Node("Rank" + (i + 1), root, typeof(RectTransform), typeof(Image)).AddComponent<UIRankMPCellView>();
+			cell.background = cell.GetComponent<Image>();
+			cell.txtRank = Label("Rank" + (i + 1) + "Place", cell.transform, "");
+			cell.txtName = Label("Rank" + (i + 1) + "Name", cell.transform, "");
+			cell.txtTime = Label("Rank" + (i + 1) + "Time", cell.transform, "");
+			result.cellRankList[i] = cell;
+		}
 		return result;
 	}
 
