@@ -1,4 +1,4 @@
-// Stand-in for the AdColony plugin: after Configure a zone's video is available and, when shown, finishes at once (OnVideoFinished(true)); calls are recorded in AdColonyStandIn.
+// Stand-in for the AdColony plugin: after Configure a zone's video is available and, when shown, finishes at once (OnVideoFinished(true)); calls are recorded and what the player would see is logged in AdColonyStandIn.
 using System.Collections.Generic;
 
 public static class AdColony
@@ -16,7 +16,9 @@ public static class AdColony
     public static void ShowVideoAd(string zoneId)
     {
         AdColonyStandIn.Calls.Add("ShowVideoAd " + zoneId);
-        OnVideoFinished?.Invoke(IsVideoAvailable(zoneId) && AdColonyStandIn.Completes);
+        bool shown = IsVideoAvailable(zoneId) && AdColonyStandIn.Completes;
+        UnityEngine.Debug.Log("[AdColony] video " + zoneId + ": " + (shown ? "finished" : "not shown"));
+        OnVideoFinished?.Invoke(shown);
     }
     internal static void Reset() { configured = false; }
 }

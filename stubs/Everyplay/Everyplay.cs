@@ -1,4 +1,4 @@
-// Stand-in for the Everyplay SDK: recording is not supported here (IsSupported is false, no thumbnails); calls are recorded in EveryplayStandIn.
+// Stand-in for the Everyplay SDK: recording is not supported here (IsSupported is false, no thumbnails); calls are recorded and what the player would see is logged in EveryplayStandIn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,7 +14,7 @@ public static class Everyplay
 
     public static void SetDisableSingleCoreDevices(bool disable) { EveryplayStandIn.Calls.Add("SetDisableSingleCoreDevices " + disable); }
     public static bool IsSupported() { EveryplayStandIn.Calls.Add("IsSupported"); return false; }
-    public static void PlayLastRecording() { EveryplayStandIn.Calls.Add("PlayLastRecording"); }
+    public static void PlayLastRecording() { EveryplayStandIn.Calls.Add("PlayLastRecording"); Debug.Log("[Everyplay] no recording to play"); }
 
     internal static int ListenerCount
     {

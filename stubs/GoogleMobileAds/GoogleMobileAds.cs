@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): a banner or interstitial loads at once (OnAdLoaded); an interstitial shown closes at once (OnAdClosed) and must be loaded again; calls are recorded in GoogleMobileAdsStandIn.
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api): a banner or interstitial loads at once (OnAdLoaded); an interstitial shown closes at once (OnAdClosed) and must be loaded again; calls are recorded and what the player would see is logged in GoogleMobileAdsStandIn.
 using System;
 using System.Collections.Generic;
 
@@ -41,7 +41,7 @@ namespace GoogleMobileAds.Api
             if (GoogleMobileAdsStandIn.Ready) OnAdLoaded?.Invoke(this, EventArgs.Empty);
             else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
         }
-        public void Show() { GoogleMobileAdsStandIn.Calls.Add("BannerView.Show"); Visible = true; }
+        public void Show() { GoogleMobileAdsStandIn.Calls.Add("BannerView.Show"); Visible = true; UnityEngine.Debug.Log("[AdMob] banner shown"); }
         public void Hide() { GoogleMobileAdsStandIn.Calls.Add("BannerView.Hide"); Visible = false; }
     }
 
@@ -66,6 +66,7 @@ namespace GoogleMobileAds.Api
             GoogleMobileAdsStandIn.Calls.Add("InterstitialAd.Show " + adUnitId);
             if (!loaded) return;
             loaded = false;
+            UnityEngine.Debug.Log("[AdMob] interstitial shown and closed");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the InMobi Android plugin: after init an interstitial loads at once (onInterstitialLoadedEvent) and, when shown, is dismissed at once (onDismissInterstitialScreenEvent); calls are recorded in InMobiStandIn.
+// Stand-in for the InMobi Android plugin: after init an interstitial loads at once (onInterstitialLoadedEvent) and, when shown, is dismissed at once (onDismissInterstitialScreenEvent); calls are recorded and what the player would see is logged in InMobiStandIn.
 using System;
 using System.Collections.Generic;
 
@@ -39,6 +39,7 @@ public static class InMobiAndroid
     {
         InMobiStandIn.Calls.Add("showInterstitial " + placementName);
         if (!loaded.Remove(placementName)) return;
+        UnityEngine.Debug.Log("[InMobi] interstitial shown and dismissed");
         InMobiAndroidManager.InterstitialDismissed();
     }
     internal static void Reset() { initialized = false; loaded.Clear(); }

@@ -1,4 +1,4 @@
-// Stand-in for the Android local notification plugin (LocalNotification): scheduled and cancelled notifications are recorded in LocalNotificationStandIn.
+// Stand-in for the Android local notification plugin (LocalNotification): scheduled and cancelled notifications are recorded in LocalNotificationStandIn and logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,11 +8,13 @@ public static class LocalNotification
     {
         LocalNotificationStandIn.Scheduled[id] = new LocalNotificationStandIn.Notification { Id = id, Delay = delay, Timeout = timeout, Title = title, Message = message };
         LocalNotificationStandIn.Calls.Add("SendRepeatingNotification " + id + " " + delay + " " + timeout);
+        Debug.Log("[LocalNotification] " + id + " in " + delay + " s, every " + timeout + " s: " + message);
     }
     public static void CancelNotification(int id)
     {
         LocalNotificationStandIn.Scheduled.Remove(id);
         LocalNotificationStandIn.Calls.Add("CancelNotification " + id);
+        Debug.Log("[LocalNotification] " + id + " cancelled");
     }
 }
 

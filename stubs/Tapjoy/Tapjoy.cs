@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy SDK (TapjoyUnity): connecting, content requests, the offerwall (shown, then dismissed) and the "MoonStone" balance answer on the next engine frame, as the device's callbacks do; the balance is TapjoyStandIn.Balance (0 unless a test sets it); calls are recorded.
+// Stand-in for the Tapjoy SDK (TapjoyUnity): connecting, content requests, the offerwall (shown, then dismissed) and the "MoonStone" balance answer on the next engine frame, as the device's callbacks do; the balance is TapjoyStandIn.Balance (0 unless a test sets it); calls are recorded and what the player would see is logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,7 +50,7 @@ namespace TapjoyUnity
             {
                 if (!IsConnected) OnSpendCurrencyResponseFailure?.Invoke("Not connected");
                 else if (amount < 0 || amount > TapjoyStandIn.Balance) OnSpendCurrencyResponseFailure?.Invoke("Balance too low");
-                else { TapjoyStandIn.Balance -= amount; OnSpendCurrencyResponse?.Invoke(TapjoyStandIn.CurrencyName, TapjoyStandIn.Balance); }
+                else { TapjoyStandIn.Balance -= amount; Debug.Log("[Tapjoy] spent " + amount + " " + TapjoyStandIn.CurrencyName); OnSpendCurrencyResponse?.Invoke(TapjoyStandIn.CurrencyName, TapjoyStandIn.Balance); }
             });
         }
 
@@ -105,6 +105,7 @@ namespace TapjoyUnity
             contentReady = false;
             TapjoyStandIn.Post(() =>
             {
+                Debug.Log("[Tapjoy] offerwall " + name + " shown and dismissed");
                 OnContentShow?.Invoke(this);
                 OnContentDismiss?.Invoke(this);
             });

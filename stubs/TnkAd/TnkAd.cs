@@ -1,4 +1,4 @@
-// Stand-in for the Tnk offerwall plugin (TnkAd): the ad list opens and closes at once; points, purchases and the publish state answer the named handler object's TnkAd.EventHandler on the next engine frame, as the device's messages do; points are TnkStandIn.Points (0 unless a test sets them); calls are recorded.
+// Stand-in for the Tnk offerwall plugin (TnkAd): the ad list opens and closes at once; points, purchases and the publish state answer the named handler object's TnkAd.EventHandler on the next engine frame, as the device's messages do; points are TnkStandIn.Points (0 unless a test sets them); calls are recorded and what the player would see is logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -42,6 +42,7 @@ namespace TnkAd
             {
                 if (cost < 0 || cost > TnkStandIn.Points) { h.onReturnPurchaseItem(TnkStandIn.Points, -1); return; }
                 TnkStandIn.Points -= cost;
+                Debug.Log("[Tnk] bought " + itemName + " for " + cost + " points");
                 h.onReturnPurchaseItem(TnkStandIn.Points, ++TnkStandIn.LastSeqId);
             });
         }
@@ -50,6 +51,7 @@ namespace TnkAd
         {
             TnkStandIn.Calls.Add("popupAdList " + title);
             adViewVisible = true;
+            Debug.Log("[Tnk] ad list \"" + title + "\" shown and closed");
             TnkStandIn.Post(handlerName, h => { adViewVisible = false; h.onClose(0); }, () => adViewVisible = false);
         }
 

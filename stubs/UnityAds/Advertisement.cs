@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): after Initialize an ad is ready and, when shown, finishes at once (resultCallback gets Finished); calls are recorded in AdvertisementStandIn.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): after Initialize an ad is ready and, when shown, finishes at once (resultCallback gets Finished); calls are recorded and what the player would see is logged in AdvertisementStandIn.
 using System;
 using System.Collections.Generic;
 
@@ -24,6 +24,7 @@ namespace UnityEngine.Advertisements
         {
             AdvertisementStandIn.Calls.Add("Show " + placementId);
             var result = IsReady(placementId) ? AdvertisementStandIn.Result : ShowResult.Failed;
+            Debug.Log("[Unity Ads] video " + placementId + ": " + result);
             options?.resultCallback?.Invoke(result);
         }
     }

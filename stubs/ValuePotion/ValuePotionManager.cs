@@ -1,4 +1,4 @@
-// Stand-in for the ValuePotion plugin (ValuePotionManager): tracked events, interstitial placements opened and the push setting are recorded in ValuePotionStandIn; nothing is shown.
+// Stand-in for the ValuePotion plugin (ValuePotionManager): tracked events, interstitial placements opened and the push setting are recorded in ValuePotionStandIn and interstitials logged; nothing is shown.
 using System.Collections.Generic;
 
 public static class ValuePotionManager
@@ -7,7 +7,7 @@ public static class ValuePotionManager
     {
         ValuePotionStandIn.Events.Add(category + "/" + action + "/" + label + "/" + value);
     }
-    public static void OpenInterstitial(string placement) { ValuePotionStandIn.Interstitials.Add(placement); }
+    public static void OpenInterstitial(string placement) { ValuePotionStandIn.Interstitials.Add(placement); UnityEngine.Debug.Log("[ValuePotion] interstitial " + placement); }
     public static void SetPushEnable(bool enable) { ValuePotionStandIn.PushEnabled = enable; }
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Vungle plugin: after init an ad is available and, when played, finishes at once (onAdFinishedEvent with a completed view); calls are recorded in VungleStandIn.
+// Stand-in for the Vungle plugin: after init an ad is available and, when played, finishes at once (onAdFinishedEvent with a completed view); calls are recorded and what the player would see is logged in VungleStandIn.
 using System;
 using System.Collections.Generic;
 
@@ -30,6 +30,7 @@ public static class Vungle
     {
         VungleStandIn.Calls.Add("playAdWithOptions");
         bool completed = isAdvertAvailable() && VungleStandIn.Completes;
+        UnityEngine.Debug.Log("[Vungle] video: " + (completed ? "completed" : "not completed"));
         onAdFinishedEvent?.Invoke(new AdFinishedEventArgs { IsCompletedView = completed, TimeWatched = completed ? 15 : 0, TotalDuration = 15 });
     }
     internal static void Reset() { initialized = false; }
