@@ -64,6 +64,7 @@ public static class GameHost
 				Input.buttonsHeld.Remove(arg); Input.buttonsUp.Add(arg); Frame();
 				break;
 			case "show": Show(); break;
+			case "background": Engine.ApplicationPause(true); Frame(); Engine.ApplicationPause(false); Frame(); break;
 			default: Output.WriteLine("unknown command: " + parts[0]); break;
 		}
 		return !Application.quitRequested;

@@ -11,6 +11,7 @@ public static class Program
 		{
 			if (!GameHost.Execute(line)) break;
 		}
+		UnityEngine.Engine.ApplicationQuit();
 		return 0;
 	}
 }

@@ -293,6 +293,18 @@ namespace UnityEngine
             }
         }
 
+        // The device's app events, sent to every live behaviour: OnApplicationPause(true) when the app goes to the
+        // background, (false) when it comes back; OnApplicationQuit when it ends.
+        public static void ApplicationPause(bool pause)
+        {
+            foreach (var mb in Live())
+            {
+                var m = FindMethod(mb.GetType(), "OnApplicationPause", 1);
+                if (m != null) Invoke(m, mb, new object[] { pause });
+            }
+        }
+        public static void ApplicationQuit() { foreach (var mb in Live()) Call(mb, "OnApplicationQuit"); }
+
         public static void Frame()
         {
             Time.Advance();
