@@ -178,6 +178,14 @@ public static class IngameScene
 		result.ShareBeatFriendBtn = ButtonNode("BtnShareBeatFriend", result.ShareBeatFriendRtTrans, "Share", result.OnShareBeatFriend);
 		result.ShareFirstAtBeatFriendIcon = Node("ShareFirstAtBeatFriendIcon", result.ShareBeatFriendRtTrans, typeof(RectTransform), typeof(Image));
 		result.BeatFriendAcceptBtn = ButtonNode("BtnBeatFriendAccept", result.ShareBeatFriendRtTrans, "OK", null);
+
+		// The recording's thumbnail, shown once the pool has one; tapping it plays the replay.
+		var thumb = Node("EveryPlayThumbnail", root, typeof(RectTransform)).AddComponent<EveryPlayThumbnail>();
+		thumb.pool = thumb.gameObject.AddComponent<EveryplayThumbnailPool>();
+		thumb.container = Node("ReplayThumbnail", thumb.transform, typeof(RectTransform));
+		thumb.rawImage = Node("ThumbnailImage", thumb.container.transform, typeof(RectTransform), typeof(RawImage)).GetComponent<RawImage>();
+		ButtonNode("BtnReplay", thumb.container.transform, "Replay", thumb.ShowReplay);
+		thumb.container.SetActive(false);
 		return result;
 	}
 

@@ -1,4 +1,4 @@
-// Scene 1's builder (intro): UIIntro, the SingletonObject kept across scenes, an EventSystem, and
+// Scene 1's builder (intro): UIIntro, the SingletonObject kept across scenes (with the recording manager), an EventSystem, and
 // LeanLocalization holding the phrases of the language table, as the scene file sets them.
 using System.Reflection;
 using Lean;
@@ -19,7 +19,7 @@ public static class IntroScene
 	public static void Build()
 	{
 		if (SingletonObject.instance == null)
-			new GameObject("SingletonObject").AddComponent<SingletonObject>();
+			new GameObject("SingletonObject", typeof(SingletonObject), typeof(EveryPlayManager));
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 		FillPhrases();
 
