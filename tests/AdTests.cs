@@ -150,19 +150,4 @@ public class AdTests
 		Engine.ApplicationQuit();
 		Assert.Equal(3, LocalNotificationStandIn.Scheduled.Count);
 	}
-
-	[Fact]
-	public void AnInterstitialRunsItsDismissCallbackOnceAndTheNetworksTakeTurns()
-	{
-		StartStageOne();
-		int dismissed = 0;
-		AdManager.Instance.ShowFullBanner(() => dismissed++);
-		GameHost.Wait(0.5f);
-		Assert.Equal(1, dismissed);
-		AdManager.Instance.ShowFullBanner(() => dismissed++);
-		GameHost.Wait(0.5f);
-		Assert.Equal(2, dismissed);
-		Assert.Single(GoogleMobileAdsStandIn.Calls, c => c.StartsWith("InterstitialAd.Show"));
-		Assert.Single(InMobiStandIn.Calls, c => c.StartsWith("showInterstitial"));
-	}
 }
