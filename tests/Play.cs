@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 // Starts the program as the host does, on a fresh data folder.
@@ -9,9 +13,28 @@ public static class Play
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		ResetStatics();
 		APIManager.APIURI = Server.Uri;
 		GameHost.Output = TextWriter.Null;
 		GameHost.Boot();
+	}
+
+	// A new process starts with the game's statics as their initializers set them: each test does too.
+	static Dictionary<FieldInfo, object> initial;
+	static void ResetStatics()
+	{
+		var fields = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if (initial == null) initial = fields.ToDictionary(f => f, f => Copy(f.GetValue(null)));
+		else foreach (var kv in initial) kv.Key.SetValue(null, Copy(kv.Value));
+	}
+
+	static object Copy(object v)
+	{
+		if (v is IList list && v.GetType().IsGenericType && !v.GetType().IsArray) { var c = (IList)Activator.CreateInstance(v.GetType()); foreach (var x in list) c.Add(x); return c; }
+		if (v is IDictionary dict) { var c = (IDictionary)Activator.CreateInstance(v.GetType()); foreach (DictionaryEntry e in dict) c.Add(e.Key, e.Value); return c; }
+		return v;
 	}
 
 	// Runs frames until the condition holds, at most the given simulated seconds (network answers take real time).
