@@ -14,9 +14,10 @@ public static class IngameScene
 	const float Tile = 0.48f;
 
 	/// <summary>
-	/// Uids of the shop table's entries the in-game shop sells (Item.ItemDataBase).
+	/// Uids of the shop table's entries the in-game shop sells (Item.ItemDataBase): gold packs, stamp packs, the
+	/// premium stamp pass, moonstone packs for cash.
 	/// </summary>
-	public static int[] ShopItemIDs = { 1, 2, 3, 11, 12, 13 };
+	public static int[] ShopItemIDs = { 101, 102, 201, 202, 203, 301, 302 };
 
 	public static void Build()
 	{
