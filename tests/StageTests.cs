@@ -45,7 +45,7 @@ public class StageTests
 
 	static Vector2 PlayerPos { get { return GM.player.transform.position; } }
 
-	// Dies, and takes the revive's heart for gold.
+	// Waits for the revive offer after a death and takes its heart for gold.
 	internal static void DieAndBuyHeart()
 	{
 		Assert.True(Play.Until(() => GM.bonusHeart.isProgress, 5f));
@@ -81,6 +81,11 @@ public class StageTests
 		Assert.False(buttons.Single(b => b.levelID == 1).isLock);
 		Assert.True(buttons.Single(b => b.levelID == 2).isLock);
 		Assert.All(one.stars, s => Assert.Same(one.spr_star[1], s.sprite));
+
+		// The clear was saved.
+		PlayerData.LoadData();
+		Assert.Equal(status.clearTime, PlayerData.instance.GetLevelStatus(0).clearTime);
+		Assert.Equal(gold + 83, PlayerData.instance.Gold);
 	}
 
 	[Fact]
