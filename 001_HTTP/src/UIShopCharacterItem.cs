@@ -183,6 +183,7 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
 	{
 		buyButton.gameObject.SetActive(true);
         buyButton.image.sprite = UIMainControl.instance.btnSprite[2];
+        buyButton.onClick.RemoveAllListeners ();
 
         useImage.gameObject.SetActive(true);        
 		priceText.text = LeanLocalization.GetTranslationText("l0009");
