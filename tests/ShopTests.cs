@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // The main menu as a new user reaches it, and clicks on its objects by name.
-public static class Menu
+public static class MenuClicks
 {
 	public static void Start()
 	{
@@ -58,9 +58,9 @@ public class ShopTests
 	[Fact]
 	public void AGoldPackBoughtWithMoonstonesMovesBothBalancesAndSaves()
 	{
-		Menu.Start();
-		Menu.Click("BtnGoldShop");
-		Menu.Click("BtnBuy101");
+		MenuClicks.Start();
+		MenuClicks.Click("BtnGoldShop");
+		MenuClicks.Click("BtnBuy101");
 		Assert.Equal(GameManager.DEFAULT_MOONSTONE - 5, P.Moonstone);
 		Assert.Equal(GameManager.DEFAULT_GOLD + 500, P.Gold);
 		PlayerData.LoadData();
@@ -71,18 +71,18 @@ public class ShopTests
 	[Fact]
 	public void AGoldPackWithTooFewMoonstonesOffersTheMoonstoneShop()
 	{
-		Menu.Start();
-		Menu.Click("BtnGoldShop");
-		Menu.Click("BtnBuy102");
-		Menu.Click("BtnOK");
+		MenuClicks.Start();
+		MenuClicks.Click("BtnGoldShop");
+		MenuClicks.Click("BtnBuy102");
+		MenuClicks.Click("BtnOK");
 		Assert.Equal(0, P.Moonstone);
-		Menu.Click("BtnBuy101");
-		Menu.Click("BtnClose");
-		Assert.True(Menu.IsOpen(DialogIndex.GOLDSHOP));
-		Menu.Click("BtnBuy101");
-		Menu.Click("BtnOK");
-		Assert.True(Menu.IsOpen(DialogIndex.SHOP));
-		Assert.False(Menu.IsOpen(DialogIndex.GOLDSHOP));
+		MenuClicks.Click("BtnBuy101");
+		MenuClicks.Click("BtnClose");
+		Assert.True(MenuClicks.IsOpen(DialogIndex.GOLDSHOP));
+		MenuClicks.Click("BtnBuy101");
+		MenuClicks.Click("BtnOK");
+		Assert.True(MenuClicks.IsOpen(DialogIndex.SHOP));
+		Assert.False(MenuClicks.IsOpen(DialogIndex.GOLDSHOP));
 		Assert.Equal(0, P.Moonstone);
 		Assert.Equal(GameManager.DEFAULT_GOLD + 1200, P.Gold);
 	}
@@ -101,17 +101,17 @@ public class ShopTests
 	[Fact]
 	public void ACashPackGoesToTheStoreWhichAnswersUnpaidSoNothingIsGivenOrSent()
 	{
-		Menu.Start();
+		MenuClicks.Start();
 		StoreStandIn.Reset();
 		string log = Logged(() =>
 		{
-			Menu.Click("BtnMoonstoneShop");
-			Menu.Click("BtnBuy301");
+			MenuClicks.Click("BtnMoonstoneShop");
+			MenuClicks.Click("BtnBuy301");
 			Play.Until(() => false, 1f);
 		});
 		Assert.Equal("Cash_pack_01", StoreStandIn.Purchases.Single().ItemId);
 		Assert.Equal(GameManager.DEFAULT_MOONSTONE, P.Moonstone);
-		Assert.Equal("Purchase failed.", Menu.Find("PopupMessage").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("Purchase failed.", MenuClicks.Find("PopupMessage").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.True(EventSystem.current.enabled);
 		Assert.DoesNotContain("CashProductBuy", log);
 	}
@@ -119,13 +119,13 @@ public class ShopTests
 	[Fact]
 	public void APaidCashPackAddsItsMoonstonesAndReportsThePurchase()
 	{
-		Menu.Start();
+		MenuClicks.Start();
 		StoreStandIn.Reset();
 		string log = Logged(() =>
 		{
-			Menu.Click("BtnMoonstoneShop");
+			MenuClicks.Click("BtnMoonstoneShop");
 			StoreStandIn.NextPurchaseSucceeds = true;
-			Menu.Click("BtnBuy302");
+			MenuClicks.Click("BtnBuy302");
 			Play.Until(() => false, 1f);
 		});
 		Assert.Equal(GameManager.DEFAULT_MOONSTONE + 60, P.Moonstone);
@@ -135,16 +135,16 @@ public class ShopTests
 	[Fact]
 	public void APremiumStampPassFillsTheStampsAndPlaysAreFreeUntilItEnds()
 	{
-		Menu.Start();
+		MenuClicks.Start();
 		try
 		{
 			P.Moonstone = 30;
 			P.Post = 2;
-			Menu.Click("BtnStampShop");
-			Menu.Click("BtnBuy203");
+			MenuClicks.Click("BtnStampShop");
+			MenuClicks.Click("BtnBuy203");
 			Assert.Equal(0, P.Moonstone);
 			Assert.Equal(GameManager.MAXIMUM_STAMP, P.Post);
-			Assert.True(Menu.Find("PremiumStamp") != null);
+			Assert.True(MenuClicks.Find("PremiumStamp") != null);
 			Assert.Equal(0, PlayerData.ConsumePost());
 			Assert.Equal(GameManager.MAXIMUM_STAMP, P.Post);
 			UnbiasedTime.Offset = TimeSpan.FromDays(1.1);
@@ -157,37 +157,37 @@ public class ShopTests
 	[Fact]
 	public void ACharacterIsBoughtAndSelectedAndKeptAfterARestart()
 	{
-		Menu.Start();
-		Menu.Click("BtnCharacterShop");
-		Assert.Equal("250", Menu.Text("CharacterPrice3"));
-		Menu.Click("BtnCharacter3");
-		Menu.Click("BtnOK", 2f);
+		MenuClicks.Start();
+		MenuClicks.Click("BtnCharacterShop");
+		Assert.Equal("250", MenuClicks.Text("CharacterPrice3"));
+		MenuClicks.Click("BtnCharacter3");
+		MenuClicks.Click("BtnOK", 2f);
 		Assert.Equal(GameManager.DEFAULT_GOLD - 250, P.Gold);
-		Assert.Equal("Select", Menu.Text("CharacterPrice3"));
-		Menu.Click("BtnCharacter3");
+		Assert.Equal("Select", MenuClicks.Text("CharacterPrice3"));
+		MenuClicks.Click("BtnCharacter3");
 		Assert.Equal(3, P.currentCharUID);
-		Assert.Equal("In use", Menu.Text("CharacterPrice3"));
-		Assert.Equal("Select", Menu.Text("CharacterPrice1"));
+		Assert.Equal("In use", MenuClicks.Text("CharacterPrice3"));
+		Assert.Equal("Select", MenuClicks.Text("CharacterPrice1"));
 
-		Menu.Restart();
+		MenuClicks.Restart();
 		Assert.Equal(3, P.currentCharUID);
 		Assert.Equal(new[] { 1, 3 }, P.HaveCharactor.Select(c => (int)c).OrderBy(c => c));
-		Menu.Click("BtnCharacterShop");
-		Assert.Equal("In use", Menu.Text("CharacterPrice3"));
+		MenuClicks.Click("BtnCharacterShop");
+		Assert.Equal("In use", MenuClicks.Text("CharacterPrice3"));
 	}
 
 	[Fact]
 	public void TheInUseButtonOfACellThatOfferedABuyDoesNotBuyAgain()
 	{
-		Menu.Start();
-		Menu.Click("BtnCharacterShop");
-		Menu.Click("BtnCharacterShopClose");
+		MenuClicks.Start();
+		MenuClicks.Click("BtnCharacterShop");
+		MenuClicks.Click("BtnCharacterShopClose");
 		// A restored save owns and uses the character this cell offered for sale.
 		P.HaveCharactor.Add(3);
 		P.currentCharUID = 3;
-		Menu.Click("BtnCharacterShop");
-		Assert.Equal("In use", Menu.Text("CharacterPrice3"));
-		Menu.Click("BtnCharacter3");
+		MenuClicks.Click("BtnCharacterShop");
+		Assert.Equal("In use", MenuClicks.Text("CharacterPrice3"));
+		MenuClicks.Click("BtnCharacter3");
 		Assert.Equal(GameManager.DEFAULT_GOLD, P.Gold);
 		Assert.Single(P.HaveCharactor, c => c == 3);
 	}
@@ -195,17 +195,17 @@ public class ShopTests
 	[Fact]
 	public void AStageGatedCharacterUnlocksForSaleWhenItsStageOpens()
 	{
-		Menu.Start();
+		MenuClicks.Start();
 		P.openLevelCount = 1;
 		Assert.False(PlayerData.CharactorUnlockCheck());
 		P.openLevelCount = 2;
-		Menu.Reload();
+		MenuClicks.Reload();
 		Assert.Contains(P.UnlockCharactor, c => c == 2);
 		Assert.True(PlayerData.isNewCharacter);
-		Menu.Click("BtnCharacterShop");
+		MenuClicks.Click("BtnCharacterShop");
 		Assert.False(PlayerData.isNewCharacter);
-		Assert.Equal("100", Menu.Text("CharacterPrice2"));
-		Menu.Click("BtnCharacter2");
+		Assert.Equal("100", MenuClicks.Text("CharacterPrice2"));
+		MenuClicks.Click("BtnCharacter2");
 		Assert.Equal(GameManager.DEFAULT_GOLD - 100, P.Gold);
 	}
 }
