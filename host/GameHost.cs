@@ -118,7 +118,8 @@ public static class GameHost
 		if (!go.activeInHierarchy) return;
 		foreach (var c in go.GetComponents<Component>())
 		{
-			string text = c is Text t ? t.text : c is TMPro.TMP_Text tm ? tm.text : null;
+			string text = c is Text t ? t.text : c is TMPro.TMP_Text tm ? tm.text
+				: c is AudioSource a && a.isPlaying && a.clip != null ? "playing " + a.clip.name : null;
 			if (!string.IsNullOrEmpty(text)) Output.WriteLine(Path(go) + ": " + text.Replace("\n", " / "));
 		}
 		foreach (Transform ch in go.transform) ShowTree(ch.gameObject);

@@ -252,8 +252,8 @@ public class UISummary : MonoBehaviour,IEnhancedScrollerDelegate {
         GameManager.CalcRequireStarHiddenStage(hiddenDataRaw);
         for (int i = 0; i < hiddenDataRaw.dataArray.Length; i++)
         {
-            // The loop does not stop at the first unmet threshold, so the highest index that is
-            // met wins.
+            // The loop does not stop at the first unmet threshold: a newly met chapter stops it,
+            // otherwise the highest index that is met wins.
             if (hiddenDataRaw.dataArray[i].Unlock_value <= ObtainStarCount)
             {
                 PlayerData.lastOpenChapter = i;
