@@ -413,6 +413,24 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void EscapePausesARunningStageAndClosesItsShopFirst()
+	{
+		ToMainMenu();
+		Do("click Stage1", "click BtnStart");
+		Assert.True(Play.Until(() => GameManager.instance != null && GameManager.instance.isGameStarted));
+		var game = GameManager.instance;
+		Do("key Escape");
+		Assert.True(game.isGamePause);
+		Assert.Equal(0f, Time.timeScale);
+		Do("key Escape", "click BtnShop");
+		Assert.False(game.isGamePause);
+		Assert.True(game.dialogs[3].activeSelf);
+		Do("key Escape");
+		Assert.False(game.dialogs[3].activeSelf);
+		Assert.False(game.isGamePause);
+	}
+
+	[Fact]
 	public void EscapeClosesTheTopmostFirst()
 	{
 		ToMainMenu();
