@@ -192,6 +192,10 @@ public class MainMenuTests
 	{
 		ToMainMenu();
 		NoStamps();
+		// The first tap of the day opens the daily stamp box instead.
+		Do("click Stage1", "wait 1");
+		Assert.Null(Main.currentDialogs);
+		Assert.True(Main.giftBoxResultEffect.dailyRoot.activeSelf);
 		PlayerData.instance.CheckDailyChanceTime = true;
 		Do("click Stage1", "click BtnStart", "wait 2");
 		Assert.Equal(2, Application.loadedLevel);
