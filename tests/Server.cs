@@ -13,17 +13,16 @@ public static class Server
 		get
 		{
 			if (uri != null) return uri;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			var thread = new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true };
-			thread.Start();
-			uri = "http://127.0.0.1:" + port;
-			for (int i = 0; i < 100; i++)
+			// A port found free may be taken before the server binds it: then another is tried.
+			for (int attempt = 0; attempt < 5 && uri == null; attempt++)
 			{
-				try { using (var c = new TcpClient("127.0.0.1", port)) break; }
-				catch (SocketException) { Thread.Sleep(50); }
+				int port = ClosedPort();
+				new Thread(() => GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+				for (int i = 0; i < 100 && uri == null; i++)
+				{
+					try { using (var c = new TcpClient("127.0.0.1", port)) uri = "http://127.0.0.1:" + port; }
+					catch (SocketException) { Thread.Sleep(50); }
+				}
 			}
 			return uri;
 		}
