@@ -310,6 +310,7 @@ public static class MainMenuDialogs
 		go.AddComponent<UIDialogCloser>();
 		var t = go.transform;
 		MenuUI.Label("SettingTitle", t, "Settings");
+		go.AddComponent<UIVersionText>().text = MenuUI.Label("VersionText", t, "");
 
 		setting.sndEffect = MenuUI.ToggleNode("ToggleEffect", t, "Sound", setting.OnEffectToggle);
 		setting.sndEffectText = MenuUI.Label("EffectState", setting.sndEffect.transform, "");
