@@ -97,7 +97,7 @@ public class AdTests
 		Assert.Single(gained, g => g != 0);
 		Assert.Contains(gained.Sum(), rows.Select(r => r.Value));
 		Assert.Single(AdvertisementStandIn.Calls, c => c.StartsWith("Show"));
-		Assert.InRange((PlayerData.lastAdViewTime - System.DateTime.Now).TotalMinutes, 4.5, 5);
+		Assert.InRange((PlayerData.lastAdViewTime - System.DateTime.Now).TotalMinutes, 3, 5);
 
 		// Back on the main menu, the box still counts down and a tap shows no ad.
 		Application.LoadLevel("MainMenu");

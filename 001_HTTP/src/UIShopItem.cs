@@ -92,7 +92,7 @@ public class UIShopItem : MonoBehaviour
             }
 
             string itemType = string.Empty;
-            if (item.type == ItemType.HEART) { itemType = LeanLocalization.GetTranslationText("l0038"); }
+            if (item.type == ItemType.GOLD) { itemType = LeanLocalization.GetTranslationText("l0038"); }
             else if (item.type == ItemType.POST) { itemType = LeanLocalization.GetTranslationText("l0040"); }
             else if (item.type == ItemType.MOONSTONE) { itemType = LeanLocalization.GetTranslationText("l0039"); }
             else if (item.type == ItemType.PREMIUMPOST) {  itemType = LeanLocalization.GetTranslationText("l0040"); }
