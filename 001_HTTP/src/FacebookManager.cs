@@ -979,11 +979,11 @@ public class FacebookManager
 			int hiddenStage = 0;
 
 			// Exactly one of stage and hiddenStage is nonzero, and both are sent 1-based.
-			// chapteridx 2 gives hiddenstage 3 and stage 0. The leaderboard reader uses
-			// hiddenstage > 0 to tell the two apart.
+			// A hidden stage's chapteridx is already 1-based: chapteridx 2 gives hiddenstage 2
+			// and stage 0. The leaderboard reader uses hiddenstage > 0 to tell the two apart.
 			if (levelstat.chapteridx > -1)
 			{
-				hiddenStage = levelstat.chapteridx + 1;
+				hiddenStage = levelstat.chapteridx;
 			}
 			else
 			{
