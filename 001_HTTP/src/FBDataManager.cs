@@ -147,18 +147,15 @@ public class FBDataManager
 		}
 	}
 
-	static string GetRequestKey(UserProfile profile)
+	DateTime GetLastRequestDate(UserProfile profile)
 	{
-		// The same keys UIInvitePopup stamps: friends without the game by name, the others by id.
-		return profile.isAppFriend ? profile.id : profile.userName;
-	}
-
-	DateTime GetLastRequestDate(string key)
-	{
+		// UIInvitePopup.RequestFriend stamps a friend without the game under the name (the id
+		// changes between fetches), InviteFriend under the id it was sent to; app friends by id.
 		DateTime last = DateTime.MinValue;
 		foreach (FriendRequest req in friendRequest)
 		{
-			if (req.fbid == key && req.requestDate > last)
+			bool isOfProfile = req.fbid == profile.id || (!profile.isAppFriend && req.fbid == profile.userName);
+			if (isOfProfile && req.requestDate > last)
 				last = req.requestDate;
 		}
 		return last;
@@ -172,7 +169,7 @@ public class FBDataManager
 		if (profile == null)
 			return false;
 
-		DateTime last = instance.GetLastRequestDate(GetRequestKey(profile));
+		DateTime last = instance.GetLastRequestDate(profile);
 		return UnbiasedTime.Instance.Now() - last >= TimeSpan.FromHours(REQUEST_INTERVAL_HOURS);
 	}
 
@@ -189,7 +186,7 @@ public class FBDataManager
 	static void SortByReqDate(List<UserProfile> list)
 	{
 		// Sorted into a copy and written back, so every holder of the list sees the new order.
-		var sorted = list.OrderBy(p => instance.GetLastRequestDate(GetRequestKey(p))).ToList();
+		var sorted = list.OrderBy(p => instance.GetLastRequestDate(p)).ToList();
 		list.Clear();
 		list.AddRange(sorted);
 	}

@@ -192,7 +192,7 @@ public class UIInvitePopup : MonoBehaviour, IEnhancedScrollerDelegate
 
                 if (selectedfriend.Count > 0)
                 {
-                    RequestFriend(selectedfriend, selectedfriendProfile);
+                    InviteFriend(selectedfriend);
                 }
                 else
                 {
