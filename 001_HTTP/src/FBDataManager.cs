@@ -192,8 +192,9 @@ public class FBDataManager
 	}
 
 	/// <summary>
-	/// Writes the request dates (dropping those too old to throttle anything) and the save that
-	/// holds the boards.
+	/// Writes the request dates, dropping those too old to throttle anything. The boards go with
+	/// the save's next write: writing it here, while a log-in still waits for its cloud-save answer,
+	/// would stamp lastFBUID with the new id before GetBaseInfo compares them.
 	/// </summary>
 	public static void SaveData()
 	{
@@ -212,8 +213,6 @@ public class FBDataManager
 		{
 			Debug.LogException(e);
 		}
-
-		PlayerData.SaveData();
 	}
 
 	void LoadData()
