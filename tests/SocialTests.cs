@@ -10,8 +10,15 @@ using UnityEngine.UI;
 using Xunit;
 
 // Facebook, cloud save, the game's server and Google Play, from the main menu as a new user reaches them.
-public class SocialTests
+public class SocialTests : IDisposable
 {
+	// The stand-ins' sign-ins and data as other tests expect them.
+	public void Dispose()
+	{
+		FBStandIn.Reset();
+		PlayGamesStandIn.Reset();
+	}
+
 	// A fresh device with a Facebook user of its own (the server stand-in is shared by all tests); returns the user's id.
 	static string NewDevice(string fbid = null, bool withRequests = true)
 	{
@@ -20,8 +27,11 @@ public class SocialTests
 		fbid = fbid ?? "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
 		FBStandIn.Data["me"]["id"] = fbid;
 		if (!withRequests) ((JArray)FBStandIn.Data["apprequests"]).Clear();
-		// What a new process starts with: no request dates, friends' progress not yet fetched.
+		// What a new process starts with: nobody signed in, no request dates, friends' progress not yet fetched, no
+		// stage unlock to show.
+		PlayerData.localuser = new UserProfile();
 		FBDataManager.instance.friendRequest.Clear();
+		GameManager.lastUnlockLevelID = -1;
 		typeof(FacebookManager).GetField("nextFriendProgressUpdate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
 		Play.Start();
 		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl, 20f));
@@ -40,13 +50,21 @@ public class SocialTests
 
 	static string Phrase(string key) { return LeanLocalization.GetTranslationText(key); }
 
-	static void Click(string name) { GameHost.Execute("click " + name); }
+	// A click that must land.
+	static void Click(string name)
+	{
+		var said = new System.IO.StringWriter();
+		GameHost.Output = said;
+		GameHost.Execute("click " + name);
+		GameHost.Output = System.IO.TextWriter.Null;
+		Assert.True(said.ToString() == "", said.ToString());
+	}
 
 	// The settings dialog's Facebook button, until the loading popup says done and (on a first log-in) the reward
 	// or cloud-save popup is up: the two answers come in either order.
 	static void LogIn(bool popup = true)
 	{
-		Click("BtnSetting");
+		if (Shown("FacebookState") == null) Click("BtnSetting");
 		Click("ToggleFacebook");
 		Assert.True(Play.Until(() => Shown("LoadingMessage") == Phrase("l0032") && (!popup || UICommonPopup.instance.isOpen)));
 	}
