@@ -147,18 +147,15 @@ public class FBDataManager
 		}
 	}
 
-	static string GetRequestKey(UserProfile profile)
+	DateTime GetLastRequestDate(UserProfile profile)
 	{
-		// The same keys UIInvitePopup stamps: friends without the game by name, the others by id.
-		return profile.isAppFriend ? profile.id : profile.userName;
-	}
-
-	DateTime GetLastRequestDate(string key)
-	{
+		// UIInvitePopup.RequestFriend stamps a friend without the game under the name (the id
+		// changes between fetches), InviteFriend under the id it was sent to; app friends by id.
 		DateTime last = DateTime.MinValue;
 		foreach (FriendRequest req in friendRequest)
 		{
-			if (req.fbid == key && req.requestDate > last)
+			bool isOfProfile = req.fbid == profile.id || (!profile.isAppFriend && req.fbid == profile.userName);
+			if (isOfProfile && req.requestDate > last)
 				last = req.requestDate;
 		}
 		return last;
@@ -172,7 +169,7 @@ public class FBDataManager
 		if (profile == null)
 			return false;
 
-		DateTime last = instance.GetLastRequestDate(GetRequestKey(profile));
+		DateTime last = instance.GetLastRequestDate(profile);
 		return UnbiasedTime.Instance.Now() - last >= TimeSpan.FromHours(REQUEST_INTERVAL_HOURS);
 	}
 
@@ -189,14 +186,15 @@ public class FBDataManager
 	static void SortByReqDate(List<UserProfile> list)
 	{
 		// Sorted into a copy and written back, so every holder of the list sees the new order.
-		var sorted = list.OrderBy(p => instance.GetLastRequestDate(GetRequestKey(p))).ToList();
+		var sorted = list.OrderBy(p => instance.GetLastRequestDate(p)).ToList();
 		list.Clear();
 		list.AddRange(sorted);
 	}
 
 	/// <summary>
-	/// Writes the request dates (dropping those too old to throttle anything) and the save that
-	/// holds the boards.
+	/// Writes the request dates, dropping those too old to throttle anything. The boards go with
+	/// the save's next write: writing it here, while a log-in still waits for its cloud-save answer,
+	/// would stamp lastFBUID with the new id before GetBaseInfo compares them.
 	/// </summary>
 	public static void SaveData()
 	{
@@ -215,8 +213,6 @@ public class FBDataManager
 		{
 			Debug.LogException(e);
 		}
-
-		PlayerData.SaveData();
 	}
 
 	void LoadData()
