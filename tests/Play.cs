@@ -30,11 +30,12 @@ public static class Play
 		else foreach (var kv in initial) kv.Key.SetValue(null, Copy(kv.Value));
 	}
 
+	// A collection is copied through its constructor that takes another (List, Queue, HashSet, Dictionary, Hashtable, ...).
 	static object Copy(object v)
 	{
-		if (v is IList list && v.GetType().IsGenericType && !v.GetType().IsArray) { var c = (IList)Activator.CreateInstance(v.GetType()); foreach (var x in list) c.Add(x); return c; }
-		if (v is IDictionary dict) { var c = (IDictionary)Activator.CreateInstance(v.GetType()); foreach (DictionaryEntry e in dict) c.Add(e.Key, e.Value); return c; }
-		return v;
+		if (v == null || v is Array || v is string) return v;
+		var ns = v.GetType().Namespace;
+		return ns == "System.Collections.Generic" || ns == "System.Collections" ? Activator.CreateInstance(v.GetType(), v) : v;
 	}
 
 	// Runs frames until the condition holds, at most the given simulated seconds (network answers take real time).
