@@ -56,15 +56,6 @@ public enum REWARD_TYPE
 }
 
 /// <summary>
-/// The same division as REWARD_TYPE, with the same numbers, for callers that name it so.
-/// </summary>
-public enum REWARD_DIV
-{
-	NORMAL = 0,
-	PREMIUM = 1,
-}
-
-/// <summary>
 /// What an achievement counts. The value indexes PlayerData.achivementDataLog (23 slots) and is
 /// saved by number in the achievement table, so every value stays below 23 and keeps its number.
 /// </summary>
