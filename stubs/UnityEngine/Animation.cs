@@ -86,12 +86,10 @@ namespace UnityEngine
         // The state it starts in and goes back to on Rebind (none: hash 0).
         public string defaultState;
 
-        Dictionary<string, object> m_Params; int m_ParamsOwner;
-        Dictionary<string, string> m_Transitions; int m_TransitionsOwner;
         // Parameter values by name (bool, int, float). A trigger is used up at once by its transition: see triggerLog.
-        public Dictionary<string, object> parameters { get { return Owned.Get(this, ref m_Params, ref m_ParamsOwner, d => new Dictionary<string, object>(d)); } }
+        public Dictionary<string, object> parameters = new Dictionary<string, object>();
         // This Animator's own trigger name -> state name.
-        public Dictionary<string, string> transitions { get { return Owned.Get(this, ref m_Transitions, ref m_TransitionsOwner, d => new Dictionary<string, string>(d)); } }
+        public Dictionary<string, string> transitions = new Dictionary<string, string>();
         // Every trigger set, in order, and every state entered, in order.
         public List<string> triggerLog = new List<string>();
         public List<string> stateLog = new List<string>();

@@ -237,6 +237,9 @@ namespace UnityEngine
             if (v == null) return null;
             if (map.TryGetValue(v, out var m)) return m;
             if (v is Object || v is string || v.GetType().IsValueType || v is Delegate) return v;
+            // An event's listeners and a dictionary's entries are copied, as the engine copies serialized state.
+            if (v is Events.UnityEventBase e) return e.Copy();
+            if (v is IDictionary && v.GetType().IsGenericType) return Activator.CreateInstance(v.GetType(), v);
             if (v is Array a && a.Rank == 1)
             {
                 var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

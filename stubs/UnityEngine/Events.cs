@@ -51,22 +51,4 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> d in Snapshot()) d(arg0, arg1, arg2); }
     }
-
-    // Instantiate copies fields by reference; state kept in a reference (an event, a dictionary) is
-    // re-made for a copy the first time the copy touches it, so copies do not share listeners or parameters.
-    internal static class Owned
-    {
-        public static T Get<T>(Object owner, ref T value, ref int ownerId, Func<T, T> copy) where T : class, new()
-        {
-            int id = owner.GetInstanceID();
-            if (value == null) value = new T();
-            else if (ownerId != 0 && ownerId != id) value = copy(value);
-            ownerId = id;
-            return value;
-        }
-        public static T Event<T>(Object owner, ref T value, ref int ownerId) where T : UnityEventBase, new()
-        {
-            return Get(owner, ref value, ref ownerId, e => (T)e.Copy());
-        }
-    }
 }

@@ -254,8 +254,7 @@ namespace UnityEngine.UI
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        ButtonClickedEvent m_OnClick; int m_OnClickOwner;
-        public ButtonClickedEvent onClick { get { return Owned.Event(this, ref m_OnClick, ref m_OnClickOwner); } set { m_OnClick = value; m_OnClickOwner = GetInstanceID(); } }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
         void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
@@ -269,8 +268,7 @@ namespace UnityEngine.UI
         public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
-        ToggleEvent m_OnValueChanged; int m_OnValueChangedOwner;
-        public ToggleEvent onValueChanged { get { return Owned.Event(this, ref m_OnValueChanged, ref m_OnValueChangedOwner); } set { m_OnValueChanged = value; m_OnValueChangedOwner = GetInstanceID(); } }
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
         public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); } }
         void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
@@ -346,8 +344,7 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;
-        SliderEvent m_OnValueChanged; int m_OnValueChangedOwner;
-        public SliderEvent onValueChanged { get { return Owned.Event(this, ref m_OnValueChanged, ref m_OnValueChangedOwner); } set { m_OnValueChanged = value; m_OnValueChangedOwner = GetInstanceID(); } }
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public RectTransform fillRect { get; set; }
         public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
@@ -378,8 +375,7 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         [SerializeField] float m_Value, m_Size = 0.2f;
-        ScrollEvent m_OnValueChanged; int m_OnValueChangedOwner;
-        public ScrollEvent onValueChanged { get { return Owned.Event(this, ref m_OnValueChanged, ref m_OnValueChangedOwner); } set { m_OnValueChanged = value; m_OnValueChangedOwner = GetInstanceID(); } }
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
         public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public int numberOfSteps { get; set; }
@@ -405,8 +401,7 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-        ScrollRectEvent m_OnValueChanged; int m_OnValueChangedOwner;
-        public ScrollRectEvent onValueChanged { get { return Owned.Event(this, ref m_OnValueChanged, ref m_OnValueChangedOwner); } set { m_OnValueChanged = value; m_OnValueChangedOwner = GetInstanceID(); } }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true, vertical = true, inertia = true;
@@ -437,10 +432,8 @@ namespace UnityEngine.UI
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        SubmitEvent m_OnEndEdit; int m_OnEndEditOwner;
-        OnChangeEvent m_OnValueChanged; int m_OnValueChangedOwner;
-        public SubmitEvent onEndEdit { get { return Owned.Event(this, ref m_OnEndEdit, ref m_OnEndEditOwner); } set { m_OnEndEdit = value; m_OnEndEditOwner = GetInstanceID(); } }
-        public OnChangeEvent onValueChanged { get { return Owned.Event(this, ref m_OnValueChanged, ref m_OnValueChangedOwner); } set { m_OnValueChanged = value; m_OnValueChangedOwner = GetInstanceID(); } }
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         [SerializeField] string m_Text = "";
         public string text { get { return m_Text; } set { value = value ?? ""; if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit); if (m_Text == value) return; m_Text = value; if (textComponent != null) textComponent.text = value; onValueChanged.Invoke(value); } }
         public Text textComponent { get; set; }
