@@ -11,20 +11,22 @@ public class AdTests
 	// The start on fresh stand-ins (their records and balances are static), up to the main menu with the ad SDKs set up.
 	static void StartToMainMenu()
 	{
-		AdvertisementStandIn.Reset(); AdColonyStandIn.Reset(); VungleStandIn.Reset();
-		GoogleMobileAdsStandIn.Reset(); InMobiStandIn.Reset(); TapjoyStandIn.Reset(); TnkStandIn.Reset();
+		ResetAds();
 		Play.Start();
 		Assert.True(Play.Until(() => Application.loadedLevel == 2 && UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl));
 		GameHost.Wait(4f);
 	}
 
+	static void ResetAds()
+	{
+		AdvertisementStandIn.Reset(); AdColonyStandIn.Reset(); VungleStandIn.Reset();
+		GoogleMobileAdsStandIn.Reset(); InMobiStandIn.Reset(); TapjoyStandIn.Reset(); TnkStandIn.Reset();
+	}
+
 	static void StartStageOne()
 	{
-		StartToMainMenu();
-		GameHost.Execute("click Stage1");
-		GameHost.Wait(1f);
-		GameHost.Execute("click BtnStart");
-		Assert.True(Play.Until(() => GameManager.instance != null && GameManager.instance.isGameStarted));
+		ResetAds();
+		StageTests.StartStageOne();
 		GameHost.Wait(1f);
 	}
 
@@ -101,7 +103,7 @@ public class AdTests
 
 		// Back on the main menu, the box still counts down and a tap shows no ad.
 		Application.LoadLevel("MainMenu");
-		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl));
+		Assert.True(Play.MainMenuReady());
 		GameHost.Wait(4f);
 		Assert.StartsWith("04:", Engine.AllObjects().First(g => g.name == "AdGiftText").GetComponent<TMPro.TextMeshProUGUI>().text);
 		GameHost.Execute("click BtnAD");

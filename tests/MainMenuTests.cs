@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -9,13 +8,9 @@ public class MainMenuTests
 {
 	static void ToMainMenu()
 	{
-		// A new process starts with these statics at their defaults; earlier tests in this one may have left them set.
-		GameManager.lastUnlockLevelID = -1;
-		GameManager.currentDataIdx = -1;
-		UISummary.isPanelOpen = false;
 		Play.Start();
 		Assert.True(Play.Until(() => Application.loadedLevel == 2));
-		Assert.True(Play.Until(() => UIMainControl.instance.isReadyMainMenuControl));
+		Assert.True(Play.MainMenuReady());
 	}
 
 	// Loads the main menu again, as coming back from a stage does.
@@ -23,19 +18,11 @@ public class MainMenuTests
 	{
 		Application.LoadLevel("MainMenu");
 		GameHost.Frame();
-		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl));
+		Assert.True(Play.MainMenuReady());
 	}
 
 	static void Do(params string[] lines) { foreach (var line in lines) GameHost.Execute(line); }
 
-	static string Shown()
-	{
-		var o = new StringWriter();
-		GameHost.Output = o;
-		GameHost.Show();
-		GameHost.Output = TextWriter.Null;
-		return o.ToString();
-	}
 
 	static void NoStamps()
 	{
@@ -54,13 +41,13 @@ public class MainMenuTests
 		lock (AudioSource.played) AudioSource.played.Clear();
 		ToMainMenu();
 		Assert.Contains("BGM: bgm1", AudioSource.played);
-		Assert.Contains("SoundManager/BGM: playing bgm1", Shown());
+		Assert.Contains("SoundManager/BGM: playing bgm1", Play.Shown());
 		Assert.False(Main.giftBoxResultEffect.dailyRoot.activeSelf);
 		NoStamps();
 		ReloadMainMenu();
 		GameHost.Wait(1f);
 		Assert.True(Main.giftBoxResultEffect.dailyRoot.activeSelf);
-		Assert.Contains("TouchText: Touch the box!", Shown());
+		Assert.Contains("TouchText: Touch the box!", Play.Shown());
 	}
 
 	[Fact]
@@ -130,7 +117,7 @@ public class MainMenuTests
 		Assert.Same(Main.dialogs[0], Main.currentDialogs);
 		Assert.Equal(0, GameManager.currentLevelIdx);
 		Assert.Equal(-1, GameManager.currentDataIdx);
-		Assert.Contains("ReadyStage: Stage 1", Shown());
+		Assert.Contains("ReadyStage: Stage 1", Play.Shown());
 	}
 
 	[Fact]
@@ -141,7 +128,7 @@ public class MainMenuTests
 		Do("call MapDrag.Drag -400", "wait 3");
 		Assert.Equal(Map.maxOffset, Map.offset, 3);
 		Assert.Equal(Map.offset, Map.WorldmapCharCamera.transform.position.x, 3);
-		Assert.Contains("Stage 1: open, 0/3 stars, you are here (off screen)", Shown());
+		Assert.Contains("Stage 1: open, 0/3 stars, you are here (off screen)", Play.Shown());
 		Do("call MapDrag.Drag 400", "wait 3");
 		Assert.Equal(0f, Map.offset, 3);
 	}
@@ -180,7 +167,7 @@ public class MainMenuTests
 		Assert.False(UICommonPopup.instance.isOpen);
 		Assert.True(Play.Until(() => Application.loadedLevel == 3));
 		// The loading tip shows from the start until the stage is up.
-		Assert.Contains("sceneLoaderCanvas(Clone)/Tip: ", Shown());
+		Assert.Contains("sceneLoaderCanvas(Clone)/Tip: ", Play.Shown());
 		Assert.True(Play.Until(() => GameManager.instance != null && GameManager.instance.isGameStarted));
 		Assert.False(SceneLoader.instance.gameObject.activeSelf);
 		PlayerData.LoadData();
@@ -199,7 +186,7 @@ public class MainMenuTests
 		PlayerData.instance.CheckDailyChanceTime = true;
 		Do("click Stage1", "click BtnStart", "wait 2");
 		Assert.Equal(2, Application.loadedLevel);
-		Assert.Contains("Not enough Stamp. Go to the shop?", Shown());
+		Assert.Contains("Not enough Stamp. Go to the shop?", Play.Shown());
 		Do("click BtnOK");
 		Assert.Same(Main.dialogs[(int)DialogIndex.POSTSHOP], Main.currentDialogs);
 	}
@@ -213,7 +200,7 @@ public class MainMenuTests
 		Assert.Equal(GameManager.STAGE_SKIP - 1, PlayerData.instance.Moonstone);
 		Assert.Equal(0, PlayerData.instance.openLevelCount);
 		Assert.Equal(0, PlayerData.instance.levelStatusCount);
-		Assert.Contains("Not enough Moonstone. Go to the shop?", Shown());
+		Assert.Contains("Not enough Moonstone. Go to the shop?", Play.Shown());
 		Do("click BtnOK");
 		Assert.Same(Main.dialogs[(int)DialogIndex.SHOP], Main.currentDialogs);
 		// With every stage open there is nothing to skip.
@@ -273,7 +260,7 @@ public class MainMenuTests
 		Do("click BtnHiddenPlay1");
 		Assert.Same(Main.dialogs[0], Main.currentDialogs);
 		Assert.Equal(0, GameManager.currentDataIdx);
-		Assert.Contains("ReadyStage: Hidden stage 1", Shown());
+		Assert.Contains("ReadyStage: Hidden stage 1", Play.Shown());
 		Do("click BtnStart");
 		Assert.Equal(0, PlayerData.instance.HiddenKey);
 		Assert.Equal(stamps, PlayerData.instance.Post);
@@ -291,8 +278,8 @@ public class MainMenuTests
 		Assert.Equal(-1, PlayerData.lastOpenChapter);
 		Assert.False(PlayerData.isNewChapter);
 		Do("click SummaryHandle", "wait 1");
-		Assert.Contains("ChapterStars: " + (need - 1) + "/" + need, Shown());
-		Assert.Contains("ChapterLockedText: locked", Shown());
+		Assert.Contains("ChapterStars: " + (need - 1) + "/" + need, Play.Shown());
+		Assert.Contains("ChapterLockedText: locked", Play.Shown());
 		Do("click SummaryHandle", "wait 1");
 
 		Cleared(need, 1);
@@ -307,7 +294,7 @@ public class MainMenuTests
 		PlayerData.instance.HiddenKey = 0;
 		int stamps = PlayerData.instance.Post;
 		Do("click SummaryHandle", "wait 1", "click BtnHiddenPlay1", "click BtnStart", "wait 2");
-		Assert.Contains("You need a hidden key.", Shown());
+		Assert.Contains("You need a hidden key.", Play.Shown());
 		Assert.Equal(stamps, PlayerData.instance.Post);
 		Assert.Equal(2, Application.loadedLevel);
 	}
@@ -321,7 +308,7 @@ public class MainMenuTests
 		Assert.False(left.isShowing);
 		Do("call MapDrag.Drag -400", "wait 3");
 		Assert.True(left.isShowing);
-		Assert.Contains("HiddenKeyFinderLeftText: < hidden key", Shown());
+		Assert.Contains("HiddenKeyFinderLeftText: < hidden key", Play.Shown());
 		Do("click HiddenKeyFinderLeft", "wait 1");
 		Assert.Equal(0f, Map.offset, 3);
 		Assert.False(left.isShowing);
@@ -336,7 +323,7 @@ public class MainMenuTests
 	{
 		ToMainMenu();
 		Assert.True(Play.Until(() => Running("booto1")));
-		Assert.Contains("Bonus booto1: tap for gold", Shown());
+		Assert.Contains("Bonus booto1: tap for gold", Play.Shown());
 		Do("click Bonus_booto1", "wait 0.5");
 		int gold = PlayerData.instance.Gold;
 		Assert.InRange(gold, GameManager.DEFAULT_GOLD + 5, GameManager.DEFAULT_GOLD + 9);
@@ -408,7 +395,7 @@ public class MainMenuTests
 		Do("click Stage1", "key Escape");
 		Assert.Null(Main.currentDialogs);
 		Do("key Escape");
-		Assert.Contains("PopupMessage: Quit the game?", Shown());
+		Assert.Contains("PopupMessage: Quit the game?", Play.Shown());
 		Do("click BtnClose", "wait 1");
 		Assert.False(Application.quitRequested);
 		Assert.False(UICommonPopup.instance.isOpen);

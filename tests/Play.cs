@@ -38,6 +38,22 @@ public static class Play
 		return ns == "System.Collections.Generic" || ns == "System.Collections" ? Activator.CreateInstance(v.GetType(), v) : v;
 	}
 
+	// Runs frames until the main menu takes input (UIMainControl says it is ready).
+	public static bool MainMenuReady(float seconds = 10f)
+	{
+		return Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl, seconds);
+	}
+
+	// What the host's `show` prints: the screen.
+	public static string Shown()
+	{
+		var o = new StringWriter();
+		GameHost.Output = o;
+		GameHost.Show();
+		GameHost.Output = TextWriter.Null;
+		return o.ToString();
+	}
+
 	// Runs frames until the condition holds, at most the given simulated seconds (network answers take real time).
 	public static bool Until(Func<bool> done, float seconds = 10f)
 	{

@@ -20,7 +20,7 @@ public class RewardsAndSettingsTests
 			Assert.Equal(3, Application.loadedLevel);
 			MenuClicks.Click("BtnPause");
 			MenuClicks.Click("BtnPauseHome");
-			Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl));
+			Assert.True(Play.MainMenuReady());
 			Assert.Equal(GameManager.MAXIMUM_STAMP - 1, P.Post);
 			UnbiasedTime.Offset = Period;
 			GameHost.Wait(1f);

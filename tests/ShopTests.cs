@@ -33,7 +33,7 @@ public static class MenuClicks
 
 	static void Ready()
 	{
-		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl));
+		Assert.True(Play.MainMenuReady());
 		GameHost.Wait(0.5f);
 	}
 

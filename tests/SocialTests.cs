@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using GooglePlayGames;
 using Lean;
@@ -27,14 +26,12 @@ public class SocialTests : IDisposable
 		fbid = fbid ?? "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
 		FBStandIn.Data["me"]["id"] = fbid;
 		if (!withRequests) ((JArray)FBStandIn.Data["apprequests"]).Clear();
-		// What a new process starts with: nobody signed in, no request dates, friends' progress not yet fetched, no
-		// stage unlock to show.
+		// What a new process starts with: nobody signed in, no request dates (Play.Start resets the statics, not
+		// the objects they held).
 		PlayerData.localuser = new UserProfile();
 		FBDataManager.instance.friendRequest.Clear();
-		GameManager.lastUnlockLevelID = -1;
-		typeof(FacebookManager).GetField("nextFriendProgressUpdate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
 		Play.Start();
-		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl, 20f));
+		Assert.True(Play.MainMenuReady(20f));
 		return fbid;
 	}
 
@@ -130,7 +127,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(Phrase("l0145"), Shown("PopupMessage"));
 		Click("BtnOK");
 		Assert.True(Play.Until(() => Application.loadedLevel == 1));
-		Assert.True(Play.Until(() => UIMainControl.instance != null && UIMainControl.instance.isReadyMainMenuControl, 20f));
+		Assert.True(Play.MainMenuReady(20f));
 		Assert.Equal(GameManager.DEFAULT_GOLD - 250, PlayerData.instance.Gold);
 		Assert.Contains(3, PlayerData.instance.HaveCharactor);
 		Assert.Equal((GameManager.DEFAULT_GOLD - 250).ToString(), Shown("GoldText"));

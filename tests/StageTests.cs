@@ -12,10 +12,6 @@ public class StageTests
 	// From the start to a running stage 1, as the typed commands do.
 	internal static void StartStageOne()
 	{
-		// What one program run leaves in the statics for the next scene, an earlier test leaves for this one.
-		GameManager.lastUnlockLevelID = -1;
-		GameManager.currentLevelIdx = 0;
-		GameManager.currentDataIdx = -1;
 		Play.Start();
 		Assert.True(Play.Until(() => Application.loadedLevel == 2 && UnityEngine.Object.FindObjectsOfType<UILevelButtonGO>().Length > 0));
 		GameHost.Wait(1f);

@@ -18,14 +18,6 @@ public class StartTests
 
 public class MainMenuStartTests
 {
-	static string Shown()
-	{
-		var o = new System.IO.StringWriter();
-		GameHost.Output = o;
-		GameHost.Show();
-		GameHost.Output = System.IO.TextWriter.Null;
-		return o.ToString();
-	}
 
 	[Fact]
 	public void TheStartReachesTheMainMenuWithAFreshSavesBalances()
@@ -33,7 +25,7 @@ public class MainMenuStartTests
 		Play.Start();
 		Assert.True(Play.Until(() => Application.loadedLevel == 2));
 		GameHost.Wait(3f);
-		var screen = Shown();
+		var screen = Play.Shown();
 		Assert.Contains("MoonstoneText: " + GameManager.DEFAULT_MOONSTONE, screen);
 		Assert.Contains("GoldText: " + GameManager.DEFAULT_GOLD, screen);
 		Assert.Contains("StampText: " + GameManager.DEFAULT_STAMP, screen);
