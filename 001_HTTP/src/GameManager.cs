@@ -137,7 +137,6 @@ public class GameManager : MonoBehaviour
 	//--------------------------------------------------------------------------
 	// Scene references
 	public GameData gameData;
-	public mission_table mission;
 	public hiddenmission_table hiddenMission;
 
 	/// <summary>
@@ -250,10 +249,6 @@ public class GameManager : MonoBehaviour
 		if (gameData == null)
 		{
 			gameData = Resources.Load<GameData>(GAMEDATA_PATH);
-		}
-		if (stageData == null)
-		{
-			LoadStageData(mission);
 		}
 		if (hiddenStageData == null)
 		{
@@ -391,38 +386,6 @@ public class GameManager : MonoBehaviour
 	// Stage tables
 
 	/// <summary>
-	/// Loads the normal stages from mission_table when WorldMap has not done it, three rows per stage.
-	/// </summary>
-	static void LoadStageData(mission_table table)
-	{
-		if (table == null)
-		{
-			table = Resources.Load<mission_table>(MISSION_TABLE_PATH);
-		}
-		if (table == null)
-		{
-			return;
-		}
-
-		List<StageData> newListStage = new List<StageData>();
-		for (int i = 0; i + 2 < table.dataArray.Length; i += 3)
-		{
-			StageData data = new StageData();
-			data.stageIdx = table.dataArray[i].Stage;
-			data.chapterIdx = table.dataArray[i].Chapter;
-			data.missions = new MissionData[3];
-			for (int m = 0; m < 3; m++)
-			{
-				mission_tableData row = table.dataArray[i + m];
-				data.missions[m] = new MissionData() { type = row.Mission_type, value = row.Value, gold = row.Gold, stone = row.Stone, stamp = row.Stamp };
-			}
-			newListStage.Add(data);
-		}
-		stageData = newListStage;
-		UpdateMaxStage();
-	}
-
-	/// <summary>
 	/// Loads the hidden stages from hiddenmission_table, three rows per stage in the table's order.
 	/// </summary>
 	static void LoadHiddenStageData(hiddenmission_table table)
@@ -471,10 +434,6 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public static StageData GetStageData(int idx)
 	{
-		if (stageData == null)
-		{
-			LoadStageData(null);
-		}
 		if (stageData == null || idx < 0 || idx >= stageData.Count)
 		{
 			return null;
