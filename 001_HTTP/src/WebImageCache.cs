@@ -43,11 +43,10 @@ public class WebImageCache : MonoBehaviour
 	static HashSet<string> loading = new HashSet<string>();
 
 	/// <summary>
-	/// The address each target asked for last. Cells are reused, so a download that ends after its
-	/// cell has moved on to another picture must not overwrite it.
+	/// The address each target asked for last, with how to set its picture. Cells are reused, so a
+	/// download that ends after its cell has moved on to another picture must not overwrite it.
 	/// </summary>
-	static Dictionary<Object, string> requested = new Dictionary<Object, string>();
-	static Dictionary<Object, System.Action<Sprite>> setters = new Dictionary<Object, System.Action<Sprite>>();
+	static Dictionary<Object, KeyValuePair<string, System.Action<Sprite>>> waiting = new Dictionary<Object, KeyValuePair<string, System.Action<Sprite>>>();
 
 	public static Sprite GetSprite(string url, ref Image image)
 	{
@@ -71,10 +70,7 @@ public class WebImageCache : MonoBehaviour
 	{
 		// Whatever the target waited for before, this request replaces it.
 		if (target)
-		{
-			requested.Remove(target);
-			setters.Remove(target);
-		}
+			waiting.Remove(target);
 
 		if (string.IsNullOrEmpty(url))
 			return blankSprite;
@@ -84,10 +80,7 @@ public class WebImageCache : MonoBehaviour
 			return sprite;
 
 		if (target)
-		{
-			requested[target] = url;
-			setters[target] = setter;
-		}
+			waiting[target] = new KeyValuePair<string, System.Action<Sprite>>(url, setter);
 		if (!loading.Contains(url))
 		{
 			loading.Add(url);
@@ -123,20 +116,13 @@ public class WebImageCache : MonoBehaviour
 		loading.Remove(url);
 
 		// Every target still waiting for this address gets the picture; destroyed ones are dropped.
-		var targets = new List<Object>(requested.Keys);
-		foreach (Object target in targets)
+		foreach (var pair in new List<KeyValuePair<Object, KeyValuePair<string, System.Action<Sprite>>>>(waiting))
 		{
-			if (!target)
+			if (!pair.Key || pair.Value.Key == url)
 			{
-				requested.Remove(target);
-				setters.Remove(target);
-				continue;
-			}
-			if (requested[target] == url)
-			{
-				setters[target](sprite);
-				requested.Remove(target);
-				setters.Remove(target);
+				waiting.Remove(pair.Key);
+				if (pair.Key)
+					pair.Value.Value(sprite);
 			}
 		}
 	}
