@@ -4,6 +4,7 @@
 // "tiles/ground"), the bullet, the effects, the background cloud and the multiplay opponent.
 using System;
 using UnityEngine;
+using static MenuUI;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
@@ -557,31 +558,6 @@ public static class IngameScene
 	}
 
 	// --- helpers
-
-	static GameObject Node(string name, Transform parent, params Type[] components)
-	{
-		var go = new GameObject(name, components);
-		if (parent != null) go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	static TextMeshProUGUI Label(string name, Transform parent, string text)
-	{
-		var label = Node(name, parent, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-		label.text = text;
-		return label;
-	}
-
-	/// <summary>
-	/// A button with its label; onClick stands in for the method the scene file wires to it.
-	/// </summary>
-	static Button ButtonNode(string name, Transform parent, string text, UnityEngine.Events.UnityAction onClick)
-	{
-		var button = Node(name, parent, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
-		Label(name + "Label", button.transform, text);
-		if (onClick != null) button.onClick.AddListener(onClick);
-		return button;
-	}
 
 	static Sprite Sprite(string name) { return Resources.Load<Sprite>("ingame/" + name); }
 }

@@ -19,9 +19,9 @@ public static class Prefabs
 		var go = new GameObject("SoundManager");
 		var sound = go.AddComponent<SoundManager>();
 		sound.SoundDataAsset = Resources.Load<SoundData>("sound");
-		sound.AudioSourceInst = Child(go, "BGM").AddComponent<AudioSource>();
-		sound.FXSourceInst = Child(go, "FX").AddComponent<AudioSource>();
-		sound.FXLoopSourceInst = Child(go, "FXLoop").AddComponent<AudioSource>();
+		sound.AudioSourceInst = MenuUI.Panel("BGM", go.transform).AddComponent<AudioSource>();
+		sound.FXSourceInst = MenuUI.Panel("FX", go.transform).AddComponent<AudioSource>();
+		sound.FXLoopSourceInst = MenuUI.Panel("FXLoop", go.transform).AddComponent<AudioSource>();
 		return go;
 	}
 
@@ -45,15 +45,8 @@ public static class Prefabs
 		var rows = loader.loadingTableOrig.dataArray;
 		loader.loadingIcons = new Sprite[rows.Length];
 		for (int i = 0; i < rows.Length; i++) loader.loadingIcons[i] = Resources.Load<Sprite>(rows[i].Image);
-		loader.iconImage = Child(go, "Icon").AddComponent<Image>();
-		loader.descText = Child(go, "Tip").AddComponent<TextMeshProUGUI>();
-		return go;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
+		loader.iconImage = MenuUI.Panel("Icon", go.transform).AddComponent<Image>();
+		loader.descText = MenuUI.Panel("Tip", go.transform).AddComponent<TextMeshProUGUI>();
 		return go;
 	}
 }
