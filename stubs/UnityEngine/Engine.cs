@@ -19,8 +19,6 @@ namespace UnityEngine
         internal static bool buildingAsset;
         static int suspend;
         static object pendingLevel;
-        public static event Action<string> SceneLoaded;
-        public static event Action BeforePhysics;
         public static Action FixedStep;
         public static Action FramePump;
         static float fixedAccumulator;
@@ -221,16 +219,15 @@ namespace UnityEngine
             return dst;
         }
 
+        // Every field below Component, except MonoBehaviour's own run-time state (its coroutines and invokes).
         static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
         {
-            if (src is Behaviour sb) ((Behaviour)dst).GetType();
             for (var t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+            {
+                if (t == typeof(MonoBehaviour)) continue;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine" && f.Name == "coroutines") continue;
-                    if (t == typeof(MonoBehaviour)) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
-                }
+            }
         }
         static object CopyValue(object v, Dictionary<object, object> map)
         {
@@ -271,7 +268,6 @@ namespace UnityEngine
             Console.WriteLine("[scene] loading " + idx + " " + loadedLevelName);
             BeginBuild();
             try { scenes[idx].build(); } finally { EndBuild(); }
-            SceneLoaded?.Invoke(loadedLevelName);
             foreach (var go in objects.ToArray())
                 foreach (var c in go.components.ToArray())
                     if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) { var m = FindMethod(mb.GetType(), "OnLevelWasLoaded", 1); if (m != null) Invoke(m, mb, new object[] { idx }); }
@@ -318,7 +314,6 @@ namespace UnityEngine
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.inFixed = true;
                 foreach (var mb in Live()) if (mb.enabled && mb.started) Call(mb, "FixedUpdate");
-                BeforePhysics?.Invoke();
                 FixedStep?.Invoke();
                 StepCoroutines(Phase.FixedUpdate);
                 Time.inFixed = false;
