@@ -53,7 +53,6 @@ public static class IngameScene
 
 		var gm = new GameObject("GameManager").AddComponent<GameManager>();
 		gm.gameData = Resources.Load<GameData>(GameManager.GAMEDATA_PATH);
-		gm.hiddenMission = Resources.Load<hiddenmission_table>(GameManager.HIDDENMISSION_TABLE_PATH);
 		gm.cameraController = cameraController;
 		gm.cameraBG = cameraBG;
 		gm.postBox = gmPostBox;

@@ -137,7 +137,6 @@ public class GameManager : MonoBehaviour
 	//--------------------------------------------------------------------------
 	// Scene references
 	public GameData gameData;
-	public hiddenmission_table hiddenMission;
 
 	/// <summary>
 	/// 0 game over, 1 pause, 2 result, 3 in-game shop (the one Back closes), 4 multiplay result.
@@ -246,14 +245,6 @@ public class GameManager : MonoBehaviour
 
 		isMultiPlayGame = UIMultiplay.currentMapID > -1;
 
-		if (gameData == null)
-		{
-			gameData = Resources.Load<GameData>(GAMEDATA_PATH);
-		}
-		if (hiddenStageData == null)
-		{
-			LoadHiddenStageData(hiddenMission);
-		}
 
 		tileRoot = new GameObject("TileRoot").transform;
 		effectRoot = new GameObject("EffectRoot").transform;
@@ -388,12 +379,9 @@ public class GameManager : MonoBehaviour
 	/// <summary>
 	/// Loads the hidden stages from hiddenmission_table, three rows per stage in the table's order.
 	/// </summary>
-	static void LoadHiddenStageData(hiddenmission_table table)
+	static void LoadHiddenStageData()
 	{
-		if (table == null)
-		{
-			table = Resources.Load<hiddenmission_table>(HIDDENMISSION_TABLE_PATH);
-		}
+		hiddenmission_table table = Resources.Load<hiddenmission_table>(HIDDENMISSION_TABLE_PATH);
 		if (table == null)
 		{
 			return;
@@ -448,7 +436,7 @@ public class GameManager : MonoBehaviour
 	{
 		if (hiddenStageData == null)
 		{
-			LoadHiddenStageData(null);
+			LoadHiddenStageData();
 		}
 		if (hiddenStageData == null || idx < 1 || idx > hiddenStageData.Count)
 		{
