@@ -9,14 +9,14 @@ using Xunit;
 public class MultiplayTests
 {
 	// A peer's message as its MultiplayerController writes it: version 1, the type, the payload.
-	static byte[] Msg(char type, params byte[][] parts)
+	internal static byte[] Msg(char type, params byte[][] parts)
 	{
 		var bytes = new List<byte> { 1, (byte)type };
 		foreach (var p in parts) bytes.AddRange(p);
 		return bytes.ToArray();
 	}
 
-	static byte[] F(float v) { return BitConverter.GetBytes(v); }
+	internal static byte[] F(float v) { return BitConverter.GetBytes(v); }
 
 	static void Update(string peer, float x, float y) { RealTimeStandIn.Deliver(peer, Msg('U', F(x), F(y), F(0), F(0), F(0)), false); }
 

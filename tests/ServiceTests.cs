@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static MultiplayTests;
 
 public class ServiceTests
 {
@@ -62,13 +63,6 @@ public class ServiceTests
 		public void SetMapID(int id) { got.Add($"M {id}"); }
 	}
 
-	static byte[] Message(char type, params byte[][] parts)
-	{
-		var bytes = new List<byte> { 1, (byte)type };
-		foreach (var p in parts) bytes.AddRange(p);
-		return bytes.ToArray();
-	}
-
 	[Fact]
 	public void MultiplayMessagesReachTheirListenersDecoded()
 	{
@@ -76,13 +70,12 @@ public class ServiceTests
 		var listener = new Listener();
 		mp.updateListener = listener;
 		mp.lobbyListener = listener;
-		byte[] f(float v) => BitConverter.GetBytes(v);
-		mp.OnRealTimeMessageReceived(false, "p2", Message('U', f(1.5f), f(2), f(3), f(-4), f(90)));
-		mp.OnRealTimeMessageReceived(false, "p2", Message('U', f(1.5f)));
-		mp.OnRealTimeMessageReceived(true, "p2", Message('F', f(12.25f)));
-		mp.OnRealTimeMessageReceived(true, "p2", Message('A', new byte[] { 3 }));
-		mp.OnRealTimeMessageReceived(true, "p2", Message('S', BitConverter.GetBytes(2)));
-		mp.OnRealTimeMessageReceived(true, "p1", Message('M', BitConverter.GetBytes(0)));
+		mp.OnRealTimeMessageReceived(false, "p2", Msg('U', F(1.5f), F(2), F(3), F(-4), F(90)));
+		mp.OnRealTimeMessageReceived(false, "p2", Msg('U', F(1.5f)));
+		mp.OnRealTimeMessageReceived(true, "p2", Msg('F', F(12.25f)));
+		mp.OnRealTimeMessageReceived(true, "p2", Msg('A', new byte[] { 3 }));
+		mp.OnRealTimeMessageReceived(true, "p2", Msg('S', BitConverter.GetBytes(2)));
+		mp.OnRealTimeMessageReceived(true, "p1", Msg('M', BitConverter.GetBytes(0)));
 		Assert.Equal(new[] { "U p2 1.5 2 3 -4 90", "F p2 12.25", "A p2 3", "S p2 2", "M 0" }, listener.got);
 	}
 
