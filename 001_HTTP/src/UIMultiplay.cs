@@ -229,13 +229,7 @@ public class UIMultiplay : MonoBehaviour, IDialog, MPLobbyListener
 
 	int ChooseMap()
 	{
-		GameData data = gameData;
-		if (data == null && WorldMapController.instance != null)
-			data = WorldMapController.instance.gameData;
-		if (data == null)
-			data = Resources.Load<GameData>(GameManager.GAMEDATA_PATH);
-
-		int mapCount = (data != null && data.multiMapData != null) ? data.multiMapData.Length : 0;
+		int mapCount = gameData.multiMapData != null ? gameData.multiMapData.Length : 0;
 		return mapCount > 0 ? Random.Range(0, mapCount) : 0;
 	}
 
