@@ -69,7 +69,7 @@ public class RewardsAndSettingsTests
 		MenuClicks.Start();
 		ChangeLanguage("Korean");
 		MenuClicks.Click("BtnSettingClose", 1f);
-		Assert.Equal("Polyglot", MenuClicks.Text("AchievementToastTitle"));
+		Assert.Equal("다국어", MenuClicks.Text("AchievementToastTitle"));
 		MenuClicks.Click("BtnAchievement");
 		MenuClicks.Click("BtnAccept_ach_language");
 		Assert.Equal(GameManager.DEFAULT_MOONSTONE + 1, P.Moonstone);
@@ -168,11 +168,16 @@ public class RewardsAndSettingsTests
 		MenuClicks.Start();
 		ChangeLanguage("Korean");
 		Assert.Equal("한국어", MenuClicks.Text("CurrentLanguage"));
+		Assert.Equal("켜짐", MenuClicks.Text("MusicState"));
 		Assert.Equal(1, P.achivementDataLog[(int)ACHIVEMENT_TYPE.LANGUAGE_CHANGE]);
 		MenuClicks.Click("BtnSettingClose");
 		MenuClicks.Restart();
 		Assert.Equal("Korean", LeanLocalization.CurrentLanguage);
 		MenuClicks.Click("BtnSetting");
 		Assert.Equal("한국어", MenuClicks.Text("CurrentLanguage"));
+		Assert.Equal("켜짐", MenuClicks.Text("MusicState"));
+		MenuClicks.Click("BtnLanguage");
+		MenuClicks.Click("Lang_English");
+		Assert.Equal("On", MenuClicks.Text("MusicState"));
 	}
 }
