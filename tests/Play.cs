@@ -14,7 +14,7 @@ public static class Play
 		var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		ResetStatics();
-		// and with the engine's Random at its first seed, so no test's draws hang on the tests before it.
+		// A new process also starts the engine's Random at its first seed, so no test's draws hang on the tests before it.
 		UnityEngine.Random.InitState(0);
 		APIManager.APIURI = Server.Uri;
 		GameHost.Output = TextWriter.Null;
