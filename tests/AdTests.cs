@@ -82,6 +82,20 @@ public class AdTests
 	}
 
 	[Fact]
+	public void AnInterstitialShownFromAnotherOnesDismissRunsItsOwnCallback()
+	{
+		StartToMainMenu();
+		var dismissed = new System.Collections.Generic.List<string>();
+		AdManager.Instance.ShowFullBanner(() =>
+		{
+			dismissed.Add("first");
+			AdManager.Instance.ShowFullBanner(() => dismissed.Add("second"));
+		});
+		GameHost.Wait(0.5f);
+		Assert.Equal(new[] { "first", "second" }, dismissed);
+	}
+
+	[Fact]
 	public void TheGiftBoxAdGivesItsRewardOnceAndKeepsItsCoolDown()
 	{
 		StartToMainMenu();

@@ -77,6 +77,20 @@ public class LibraryTests
 	}
 
 	[Fact]
+	public void AnAttributeVariableReadsAndSetsItsKeyAndTellsOnlyOfAChange()
+	{
+		var table = new Dictionary<string, int> { { "gold", 5 } };
+		var gold = new BraraLio.WAttributeVariable<int>(table, "gold");
+		var told = new List<int>();
+		gold.ValueChanged += (map, key, value) => told.Add(value);
+		Assert.Equal(5, gold.Value);
+		gold.Value = 5;
+		gold.Value = 7;
+		Assert.Equal(7, table["gold"]);
+		Assert.Equal(new[] { 7 }, told);
+	}
+
+	[Fact]
 	public void FormPartReadsAcrossTheHeaderAndContents()
 	{
 		var part = new HTTP.FormPart("f", "text/plain", "B", new MemoryStream(Encoding.ASCII.GetBytes("hello")));

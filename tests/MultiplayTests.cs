@@ -76,6 +76,10 @@ public class MultiplayTests
 		QuickMatch("p_abe");
 		Assert.Equal(2, Application.loadedLevel);
 		Assert.Equal("Waiting for the map...", GameObject.Find("MultiplayStatus").GetComponent<UnityEngine.UI.Text>().text);
+		// The peer's state, animation and finish before any race listens are let go.
+		RealTimeStandIn.Deliver("p_abe", Msg('S', BitConverter.GetBytes(1000)));
+		RealTimeStandIn.Deliver("p_abe", Msg('A', new byte[] { 2 }));
+		RealTimeStandIn.Deliver("p_abe", Msg('F', F(2.5f)));
 		RealTimeStandIn.Deliver("p_abe", Msg('M', BitConverter.GetBytes(0)));
 		GameHost.Wait(0.5f);
 		Assert.Equal(3, Application.loadedLevel);

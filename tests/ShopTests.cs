@@ -133,6 +133,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AStampPackThatDoesNotFitIsRefusedBeforeItIsPaid()
+	{
+		MenuClicks.Start();
+		MenuClicks.Click("BtnStampShop");
+		MenuClicks.Click("BtnBuy201");
+		Assert.Equal(GameManager.DEFAULT_GOLD, P.Gold);
+		Assert.Equal(GameManager.MAXIMUM_STAMP, P.Post);
+		P.Post = GameManager.MAXIMUM_STAMP - 1;
+		MenuClicks.Click("BtnBuy201");
+		Assert.Equal(GameManager.DEFAULT_GOLD - 100, P.Gold);
+		Assert.Equal(GameManager.MAXIMUM_STAMP, P.Post);
+	}
+
+	[Fact]
 	public void APremiumStampPassFillsTheStampsAndPlaysAreFreeUntilItEnds()
 	{
 		MenuClicks.Start();

@@ -118,6 +118,13 @@ public class StageTests
 		Assert.Equal(gold + 3, PlayerData.instance.Gold);
 		Assert.Equal(stone, PlayerData.instance.Moonstone);
 		Assert.Equal(1, PlayerData.instance.openLevelCount);
+
+		// Closed while the game stands paused, the result still hides its contents.
+		Time.timeScale = 0f;
+		result.close();
+		GameHost.Wait(1f);
+		Time.timeScale = 1f;
+		Assert.False(result.rootContents.activeSelf);
 	}
 
 	[Fact]
@@ -154,19 +161,28 @@ public class StageTests
 	}
 
 	[Fact]
-	public void AFallingBlockDropsAfterItIsTouchedAndComesBackAfterTheRevive()
+	public void AfterTheReviveTheFallenBlockIsBackTheMoverMovesAndABombsCountdownIsGone()
 	{
 		PlayMap("fall", () =>
 		{
 			var block = Tile<ActionFall>(3, 6);
+			var mover = UnityEngine.Object.FindObjectOfType<ActionMove>();
+			var bomb = Tile<ActionBoom>(6, 6);
 			var home = block.transform.position;
 			GameHost.Wait(1.5f);
 			Assert.True(block.isOn);
 			Assert.True(block.transform.position.y < home.y - 0.2f);
+			// The bomb is set off as a bounce on it does, and the run ends before it goes off.
+			bomb.Action();
 			DieAndBuyHeart();
 			Assert.Equal(home, block.transform.position);
 			Assert.True(block.GetComponent<Rigidbody2D>().isKinematic);
 			Assert.False(block.isOn);
+			float x = mover.transform.position.x;
+			GameHost.Wait(3f);
+			Assert.NotEqual(x, mover.transform.position.x);
+			Assert.False(bomb.isOn);
+			Assert.DoesNotContain("clear", bomb.GetComponent<Animator>().triggerLog);
 		});
 	}
 

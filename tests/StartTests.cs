@@ -44,5 +44,9 @@ public class MainMenuStartTests
 		var lines = Resources.Load<TextAsset>("agree1").text.Split('\n');
 		var cells = Object.FindObjectsOfType<UIAgreementCellView>();
 		Assert.Equal(lines.Length, cells.Length);
+		// A short line is one line high at the cell's own font size.
+		var dialog = cells[0].GetComponentInParent<UIAgreementDialog>();
+		int shortLine = System.Array.FindIndex(lines, l => l.Length > 0 && l.Length < 20);
+		Assert.Equal(cells[0].contentText.fontSize, dialog.GetCellViewSize(dialog.Scroller, shortLine));
 	}
 }

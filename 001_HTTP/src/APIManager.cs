@@ -79,6 +79,7 @@ public class APIManager : MonoBehaviour
         request.Send((r) => {
             if (r.exception != null) {
                 if (execptionHandler != null) execptionHandler();
+                if (onComplete != null) onComplete(null);
             } else {
                 string result = null;
                 try {

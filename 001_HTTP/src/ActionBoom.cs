@@ -40,7 +40,7 @@ public class ActionBoom : MonoBehaviour, IActionRecive, ISaveRestore
                 SoundManager.Instance.PlaySFX("44");
             });
 
-            LeanTween.delayedCall(3.0f, () => {
+            LeanTween.delayedCall(gameObject, 3.0f, () => {
                 SoundManager.Instance.PlaySFX("45");
 
                 anim.SetTrigger("clear");
@@ -68,6 +68,8 @@ public class ActionBoom : MonoBehaviour, IActionRecive, ISaveRestore
 
     public void RestoreStatus()
     {
+        // A countdown still running belongs to the run that is undone.
+        LeanTween.cancel(gameObject);
         isOn = saveIsOn;
         isClear = saveClear;
 

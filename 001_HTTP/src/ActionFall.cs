@@ -33,7 +33,7 @@ public class ActionFall : MonoBehaviour, ISaveRestore
             anim.SetTrigger("action");
             // The block is released 0.5 seconds after the animation trigger; a repeat Action in
             // that window is ignored because isOn is already true.
-            LeanTween.delayedCall(0.5f, () =>
+            LeanTween.delayedCall(gameObject, 0.5f, () =>
             {
                 SoundManager.Instance.PlaySFX("36", 1f);
                 rigid.isKinematic = false;
@@ -49,6 +49,8 @@ public class ActionFall : MonoBehaviour, ISaveRestore
 
     public void RestoreStatus()
     {
+        // A release still pending belongs to the run that is undone.
+        LeanTween.cancel(gameObject);
         isOn = saveIsOn;
         rigid.position = savePosition;
         rigid.velocity = Vector2.zero;

@@ -74,13 +74,14 @@ public class ActionFlash : MonoBehaviour, ISaveRestore
 
     public void SaveStatus()
     {
-        // Only position is saved; a tween still running during restore keeps moving the object
-        // afterwards.
+        // Only position is saved; a tween still running is stopped at restore.
         savePosition = transform.position;
     }
 
     public void RestoreStatus()
     {
+        LeanTween.cancel(gameObject);
+        isWorking = false;
         transform.position = savePosition;
     }
 }

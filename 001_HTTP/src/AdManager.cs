@@ -234,13 +234,15 @@ public class AdManager : MonoBehaviour
         if (onDismissCallback != null)
         {
             // The callback is queued on LateUpdaterArg1 instead of running inside the network's
-            // close event. Ads are reloaded before the callback runs. The callback is cleared
-            // afterwards so later dismiss events from either network do not run it again.
+            // close event. Ads are reloaded before the callback runs. The callback is taken and
+            // cleared here, so later dismiss events from either network do not run it again and
+            // a callback stored meanwhile by another ShowFullBanner is kept for its own dismiss.
+            Action dismissCallback = onDismissCallback;
+            onDismissCallback = null;
             LateUpdaterArg1.Instance.AddAction( (s) =>
             {
                 this.ReadyToStadyFullBanner();
-                onDismissCallback();
-                onDismissCallback = null;
+                dismissCallback();
             } , null);
            
            
@@ -805,7 +807,7 @@ public class AdManager : MonoBehaviour
     // Tnk ad 출력
     public void ShowTnkRewardAdList(string title = null)
     {
-        TnkAd.Plugin.Instance.popupAdList("Free MoonStone", "tnkhandler");
+        TnkAd.Plugin.Instance.popupAdList(title ?? "Free MoonStone", "tnkhandler");
     }
 
 

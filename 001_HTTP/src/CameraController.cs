@@ -185,10 +185,12 @@ public class CameraController : MonoBehaviour {
 			newPos.y = 0;
 		}
 	
-		// When the view is larger than the bound, min exceeds max and Mathf.Clamp returns the min
-		// value.
-		newPos.x = Mathf.Clamp(newPos.x, moveMaxBound.min.x + cameraWidth, moveMaxBound.max.x - cameraWidth);
-		newPos.y = Mathf.Clamp(newPos.y, moveMaxBound.min.y + cameraHeight, moveMaxBound.max.y - cameraHeight);
+		// Only an axis that the view fits in is clamped: on a larger view min would exceed max and
+		// undo the centring.
+		if(cameraWidth < moveMaxBound.extents.x)
+			newPos.x = Mathf.Clamp(newPos.x, moveMaxBound.min.x + cameraWidth, moveMaxBound.max.x - cameraWidth);
+		if(cameraHeight < moveMaxBound.extents.y)
+			newPos.y = Mathf.Clamp(newPos.y, moveMaxBound.min.y + cameraHeight, moveMaxBound.max.y - cameraHeight);
 
 		// The z of the argument is kept, so callers pass -10.
 		thisTransform.position = newPos;

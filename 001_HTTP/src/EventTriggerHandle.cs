@@ -12,7 +12,9 @@ public class EventTriggerHandle : MonoBehaviour
 	private void Awake()
 	{
         // Reuses an existing EventTrigger so several helpers on the object share one trigger list.
-        evtTrigger = this.transform.gameObject.GetComponent<EventTrigger>() ?? this.transform.gameObject.AddComponent<EventTrigger>();
+        evtTrigger = this.transform.gameObject.GetComponent<EventTrigger>();
+        if (evtTrigger == null)
+            evtTrigger = this.transform.gameObject.AddComponent<EventTrigger>();
 	}
 
 	public void AddListner(Action<BaseEventData> newListner,

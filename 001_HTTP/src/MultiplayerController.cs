@@ -341,7 +341,8 @@ public class MultiplayerController : RealTimeMultiplayerListener
 		{	
 			float totalTime = BitConverter.ToSingle(data, 2);
 
-			updateListener.PlayerFinished(senderId, totalTime);
+			if(updateListener != null)
+				updateListener.PlayerFinished(senderId, totalTime);
 		}
 
 		else if(messageType == 'M' && data.Length == _setmapMessageLength)
@@ -358,14 +359,16 @@ public class MultiplayerController : RealTimeMultiplayerListener
 		{	
 			int animID = (int) data[2];
 
-			updateListener.UpdateAnimation(senderId, animID);
+			if(updateListener != null)
+				updateListener.UpdateAnimation(senderId, animID);
 		}
 
 		else if(messageType == 'S' && data.Length == 6)
 		{	
 			int state = BitConverter.ToInt32(data, 2);
 
-			updateListener.UpdateState(senderId, state);
+			if(updateListener != null)
+				updateListener.UpdateState(senderId, state);
 		}
 	}
 

@@ -11,7 +11,9 @@ public class OnClickPlaySound : MonoBehaviour
 	private void Awake()
 	{
         // Reuses an existing handle so several click helpers can live on one object.
-        EventTriggerHandle evtTriggerHandle = this.transform.gameObject.GetComponent<EventTriggerHandle>() ?? this.transform.gameObject.AddComponent<EventTriggerHandle>();
+        EventTriggerHandle evtTriggerHandle = this.transform.gameObject.GetComponent<EventTriggerHandle>();
+        if (evtTriggerHandle == null)
+            evtTriggerHandle = this.transform.gameObject.AddComponent<EventTriggerHandle>();
         evtTriggerHandle.AddListner(delegate (BaseEventData evtData) {
             SoundManager.Instance.PlaySFX(ClickAudID);
         }, EventTriggerType.PointerClick);

@@ -496,6 +496,9 @@ public class PlayerData
 			return 1;
 		if (instance.Moonstone - (int)item.priceMoonstone < 0)
 			return 3;
+		// A stamp pack that does not fit under the maximum is refused before anything is paid.
+		if (item.type == ItemType.POST && instance.Post + item.qty > GameManager.MAXIMUM_STAMP)
+			return 4;
 		if (ConsumePost ((int)item.pricePost) != 0)
 			return 2;
 		instance.Moonstone -= (int)item.priceMoonstone;
@@ -601,12 +604,16 @@ public class PlayerData
 				instance.unlockCharactor.Add(currUnlockChar);
 			}
 
-			FileStream file = new FileStream(Application.persistentDataPath + "/savedata", FileMode.Create);
-			BinaryFormatter bf = new BinaryFormatter();
-			bf.Serialize(file, instance); 
-			file.Close();
-		} catch (Exception)
+			// Written beside the save and then moved over it, so a failed write leaves the last save whole.
+			using (FileStream file = new FileStream(Application.persistentDataPath + "/savedata.tmp", FileMode.Create))
+			{
+				BinaryFormatter bf = new BinaryFormatter();
+				bf.Serialize(file, instance); 
+			}
+			File.Move(Application.persistentDataPath + "/savedata.tmp", Application.persistentDataPath + "/savedata", true);
+		} catch (Exception e)
 		{
+			Debug.LogException(e);
 		}
 	}
 

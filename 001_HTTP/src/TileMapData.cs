@@ -52,12 +52,19 @@ public class TileMapData {
 
         yield return test;
 
-        if (!string.IsNullOrEmpty(test.error)) {
+        string error = test.error, text = test.text;
+        test.Dispose();
+        if (!string.IsNullOrEmpty(error)) {
             onLoadComplete(null);
 
         } else {
 
-            _importMap(ref map, test.text);
+            // A map that does not parse is reported as a failed load.
+            try {
+                _importMap(ref map, text);
+            } catch (System.Exception) {
+                map = null;
+            }
             onLoadComplete(map);
         }
     }

@@ -53,6 +53,7 @@ public class UIAgreementDialog : MonoBehaviour, IEnhancedScrollerDelegate {
 		textGenSetting.pivot = template.rectTransform.pivot;
 		textGenSetting.richText = template.supportRichText;
 		textGenSetting.font = template.font;
+		textGenSetting.fontSize = template.fontSize;
 		// Min and max are both the template size, so the measured size never changes.
 		textGenSetting.resizeTextMinSize = textGenSetting.resizeTextMaxSize = template.fontSize;
 		textGenSetting.horizontalOverflow = template.horizontalOverflow;

@@ -142,6 +142,10 @@ public class UIGameMPResult : MonoBehaviour, IDialog
         // finished times go ascending.
         rankList.Sort(delegate (KeyValuePair<string, float> firstPair, KeyValuePair<string, float> nextPair)
         {
+            // Two unfinished entries are equal.
+            if ((firstPair.Value < 0 || firstPair.Value == 999999f) && (nextPair.Value < 0 || nextPair.Value == 999999f))
+                return 0;
+
             if (firstPair.Value < 0)
                 return 1;
 
@@ -263,6 +267,7 @@ public class UIGameMPResult : MonoBehaviour, IDialog
             string checkText = string.Empty;
             LeanTween.value(gameObject, value =>
             {
+                txtScore.text = Mathf.RoundToInt(value).ToString();
                 if (checkText != txtScore.text)
                 {
                     checkText = txtScore.text;
@@ -470,6 +475,7 @@ public class UIGameMPResult : MonoBehaviour, IDialog
         WWWForm form = new WWWForm();
         // Ticks keep each uploaded file name distinct.
         form.AddBinaryData("image", tex.EncodeToPNG(), "JumpingWorld_" + DateTime.Now.Ticks + ".png");
+        Destroy(tex);
         FacebookManager.ShareSShotWithContents(form, descText, onComplete);
     }
     public void OnShareRanking()

@@ -363,6 +363,7 @@ public class UIGameResult : MonoBehaviour, IDialog
         WWWForm form = new WWWForm();
         // Tick count in the file name makes each upload name distinct.
         form.AddBinaryData("image", tex.EncodeToPNG(), "JumpingWorld_" + System.DateTime.Now.Ticks + ".png");
+        Destroy(tex);
 
         FacebookManager.ShareSShotWithContents(form, descText, onComplete);
 
@@ -534,6 +535,7 @@ public class UIGameResult : MonoBehaviour, IDialog
 
         SoundManager.Instance.StopSFXLoop();
 
+        // Unscaled time, so the contents still hide when closed while the game is paused.
         LeanTween.delayedCall(0.5f, () =>
         {
             // Reopened within the delay: keep the contents visible.
@@ -541,6 +543,6 @@ public class UIGameResult : MonoBehaviour, IDialog
                 return;
             
             rootContents.SetActive(false);
-        });
+        }).setIgnoreTimeScale(true);
     }
 }

@@ -284,16 +284,14 @@ public class UIInvitePopup : MonoBehaviour, IEnhancedScrollerDelegate
     }
 
     /// <summary>
-    /// The waiting flag blocks a second Open until the friend fetch answers. The null check guards
-    /// only the flag; instance is dereferenced after it regardless.
+    /// The waiting flag blocks a second Open until the friend fetch answers. Without a popup
+    /// instance nothing opens.
     /// </summary>
     public static void Open(REQUEST_TYPE popupType = REQUEST_TYPE.Invite)
     {
-        if (instance != null)
-        {
-            if (instance.waiting) return;
-            instance.waiting = true;
-        }
+        if (instance == null) return;
+        if (instance.waiting) return;
+        instance.waiting = true;
         instance.currType = popupType;
         // Sorting happens before the fetch so the merged list is built from already-ordered
         // PlayerData lists.

@@ -47,9 +47,10 @@ public class UIMessageBoxCellView : EnhancedScrollerCellView
 					PlayerData.currentRequests.Remove(message.requests[i]);
 				}
 
-				// Removing the row shifts later indexes down by one, so the scroller is reloaded
+				// The row is removed as the message itself, not by the cell's index, which may have
+				// been rebound meanwhile. Later indexes shift down by one, so the scroller is reloaded
 				// at the end of this handler to rebind every cell.
-				UIMessageBox.messages.RemoveAt(currentData);
+				UIMessageBox.messages.Remove(message);
 				PlayerData.SaveData();
 
 				UIMainControl.instance.UpdatePlayerData();
@@ -115,7 +116,7 @@ public class UIMessageBoxCellView : EnhancedScrollerCellView
 						PlayerData.currentRequests.Remove(message.requests[i]);
 					}
 
-					UIMessageBox.messages.RemoveAt(currentData);
+					UIMessageBox.messages.Remove(message);
 					UIMessageBox.intance.scroller.ReloadData();
 				}
 			}

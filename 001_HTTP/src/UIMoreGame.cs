@@ -84,7 +84,7 @@ public class UIMoreGame : MonoBehaviour, IDialog
 		// Two columns: 5 entries give 3 lines, height 3 cells plus 2 spacings.
 		float realSizeLine = Mathf.Ceil(sizeConut / 2f) * layout.cellSize.y + (Mathf.Ceil(sizeConut / 2f) - 1) * layout.spacing.y;
 		var size = CellRoot.sizeDelta;
-		size.y = realSizeLine;
+		size.y = Mathf.Max(0f, realSizeLine);
 		CellRoot.sizeDelta = size;
 	}
 

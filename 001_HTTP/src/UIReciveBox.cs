@@ -167,12 +167,15 @@ public class UIReciveBox : MonoBehaviour, IEnhancedScrollerDelegate
     {
         gameObject.SetActive(true);
 
-        // Only after _Start has run is there a scroller state to reset back to the top.
+        // Only after _Start has run is there a scroller state to reset back to the top; the first
+        // Init runs _Start.
         if (isInit == true)
         {
             scroller.ScrollPosition = 0;
             scroller.RefreshActiveCellViews();
         }
+        else
+            _Start();
     }
 
     void _Start()

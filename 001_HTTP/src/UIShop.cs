@@ -35,8 +35,7 @@ public class UIShop : MonoBehaviour, IEnhancedScrollerDelegate
     void Start()
     {
         scroller.Delegate = this;
-        // Runs once; items given to Init after this show up only when OnEnable refreshes the
-        // cells.
+        // Runs once; items given to Init after this are reloaded by Init itself.
         scroller.ReloadData();
 
         initComplete = true;
@@ -61,6 +60,8 @@ public class UIShop : MonoBehaviour, IEnhancedScrollerDelegate
         // The count is cached here, so the item array must not change size without calling Init
         // again.
         itemCount = items.Length;
+        if (initComplete)
+            scroller.ReloadData();
     }
 
     void MakeItem(Item item)

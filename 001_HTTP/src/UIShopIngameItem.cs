@@ -110,8 +110,7 @@ public class UIShopIngameItem : MonoBehaviour
             else if (item.type == ItemType.MOONSTONE) { itemType = LeanLocalization.GetTranslationText("l0039"); }
             else if (item.type == ItemType.PREMIUMPOST) { itemType = LeanLocalization.GetTranslationText("l0040"); }
 
-            // For PREMIUMPOST, the cash callback shows qty (seconds), while the result 0 path
-            // below shows desc.
+            // For PREMIUMPOST, both the cash callback and the result 0 path below show desc.
             int result = PlayerData.BuyItem(item, (payData) =>
              {
                  es.enabled = true;
@@ -135,7 +134,7 @@ public class UIShopIngameItem : MonoBehaviour
                      APIManager.instance.AddRequestQueue(rd);
                  }
 
-                 string txt = (payData == null) ? LeanLocalization.GetTranslationText("l0036") : LeanLocalization.GetTranslationText("l0035")+ string.Format("\n{0} {1}",itemType,item.qty);
+                 string txt = (payData == null) ? LeanLocalization.GetTranslationText("l0036") : LeanLocalization.GetTranslationText("l0035")+ string.Format("\n{0} {1}",itemType,item.type == ItemType.PREMIUMPOST ? item.desc : item.qty.ToString());
                  UICommonPopup.Open(txt, null);
 
                  if (payData != null)

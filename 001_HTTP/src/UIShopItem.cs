@@ -119,7 +119,7 @@ public class UIShopItem : MonoBehaviour
                     APIManager.instance.AddRequestQueue(rd);
                 }
 
-                string txt = (payData == null) ? LeanLocalization.GetTranslationText("l0036") : LeanLocalization.GetTranslationText("l0035")+ string.Format("\n{0} {1}",itemType,item.qty);
+                string txt = (payData == null) ? LeanLocalization.GetTranslationText("l0036") : LeanLocalization.GetTranslationText("l0035")+ string.Format("\n{0} {1}",itemType,item.type == ItemType.PREMIUMPOST ? ItemCount.text : item.qty.ToString());
                 UICommonPopup.Open(txt, null);
 				UIMainControl.instance.UpdatePlayerData();
             });

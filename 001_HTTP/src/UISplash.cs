@@ -10,7 +10,9 @@ public class UISplash : MonoBehaviour
     public Animator Logo;
 	void Awake ()
     {
-        StartSplash("com.lorvoro.gcm.SplashActivity");
+        // The Java activity exists only on the device.
+        if (Application.platform == RuntimePlatform.Android)
+            StartSplash("com.lorvoro.gcm.SplashActivity");
         Logo.SetTrigger("open");
         // The trigger is queued while the animator is disabled, so the logo animation starts only
         // when it is enabled in Start.

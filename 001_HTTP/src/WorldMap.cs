@@ -317,6 +317,7 @@ public class WorldMap : MonoBehaviour
 			}
 			else
 			{
+				activeBgobject.Remove(objectDict[wmobj]);
 				Lean.LeanPool.Despawn(objectDict[wmobj],0);
 				objectDict.Remove(wmobj);
 				removeBgobjectKey.Add(wmobj);

@@ -117,6 +117,11 @@ public class LeanTween : MonoBehaviour
         return Push(null, delayTime, Vector3.zero, null, null).setOnComplete(callback);
     }
 
+    public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
+    {
+        return Push(gameObject, delayTime, Vector3.zero, null, null).setOnComplete(callback);
+    }
+
     public static LTDescr value(GameObject gameObject, float from, float to, float time)
     {
         var d = Push(gameObject, time, new Vector3(to, 0, 0), null, null);

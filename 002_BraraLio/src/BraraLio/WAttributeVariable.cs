@@ -44,7 +44,7 @@ namespace BraraLio {
 			}
 		}
 
-		private T Value {
+		public T Value {
 			get {
 				return attributeMap[key];
 			}
