@@ -36,6 +36,8 @@ public class EventTriggerHandle : MonoBehaviour
 
     public void RemoveListner(EventTriggerType evtTriggerType)
     {
+        // Every entry of that event type goes, whoever added it.
+        evtTrigger.triggers.RemoveAll(entry => entry.eventID == evtTriggerType);
     }
 
     /// <summary>

@@ -165,7 +165,7 @@ public class UIGiftBoxResult : MonoBehaviour
 
 			isYieldPhase = true;
 
-			TouchTextEvtTrigHandle.RemoveAllListner();
+			TouchTextEvtTrigHandle.RemoveListner(EventTriggerType.PointerClick);
 		}, EventTriggerType.PointerClick );
 
 
