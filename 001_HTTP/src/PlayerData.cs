@@ -605,12 +605,13 @@ public class PlayerData
 			}
 
 			// Written beside the save and then moved over it, so a failed write leaves the last save whole.
-			using (FileStream file = new FileStream(Application.persistentDataPath + "/savedata.tmp", FileMode.Create))
+			string path = Application.persistentDataPath + "/savedata";
+			using (FileStream file = new FileStream(path + ".tmp", FileMode.Create))
 			{
 				BinaryFormatter bf = new BinaryFormatter();
 				bf.Serialize(file, instance); 
 			}
-			File.Move(Application.persistentDataPath + "/savedata.tmp", Application.persistentDataPath + "/savedata", true);
+			File.Move(path + ".tmp", path, true);
 		} catch (Exception e)
 		{
 			Debug.LogException(e);

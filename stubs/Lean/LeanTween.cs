@@ -114,7 +114,7 @@ public class LeanTween : MonoBehaviour
 
     public static LTDescr delayedCall(float delayTime, Action callback)
     {
-        return Push(null, delayTime, Vector3.zero, null, null).setOnComplete(callback);
+        return delayedCall(null, delayTime, callback);
     }
 
     public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
