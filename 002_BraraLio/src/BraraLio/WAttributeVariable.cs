@@ -18,29 +18,29 @@ namespace BraraLio {
 			this.key = key;
 		}
 
-		private Action<IDictionary<string,T>,string, T> f;
+		private Action<IDictionary<string,T>,string, T> valueChanged;
 		public event Action<IDictionary<string,T>,string, T> ValueChanged {
 			add {
-				Action<IDictionary<string, T>, string, T> previousf;
-				Action<IDictionary<string, T>, string, T> currentf = f;
+				Action<IDictionary<string, T>, string, T> previous;
+				Action<IDictionary<string, T>, string, T> current = valueChanged;
 				do {
-					previousf = currentf;
-					Action<IDictionary<string, T>, string, T> newf = (Action<IDictionary<string, T>, string, T>)Delegate.Combine(previousf, value);
+					previous = current;
+					Action<IDictionary<string, T>, string, T> next = (Action<IDictionary<string, T>, string, T>)Delegate.Combine(previous, value);
 					// Lock-free subscribe: retry until no other thread swapped the delegate
 					// between the read and the exchange.
-					currentf = System.Threading.Interlocked.CompareExchange(ref f, newf, previousf);
-				} while (currentf != previousf);
+					current = System.Threading.Interlocked.CompareExchange(ref valueChanged, next, previous);
+				} while (current != previous);
 			}
 			remove {
-				Action<IDictionary<string, T>, string, T> previousf;
-				Action<IDictionary<string, T>, string, T> currentf = f;
+				Action<IDictionary<string, T>, string, T> previous;
+				Action<IDictionary<string, T>, string, T> current = valueChanged;
 				do {
-					previousf = currentf;
+					previous = current;
 					// Same compare-and-swap loop as add, so a concurrent add and remove cannot
 					// lose each other's change.
-					Action<IDictionary<string, T>, string, T> newf = (Action<IDictionary<string, T>, string, T>)Delegate.Remove(previousf, value);
-					currentf = System.Threading.Interlocked.CompareExchange(ref f, newf, previousf);
-				} while (currentf != previousf);
+					Action<IDictionary<string, T>, string, T> next = (Action<IDictionary<string, T>, string, T>)Delegate.Remove(previous, value);
+					current = System.Threading.Interlocked.CompareExchange(ref valueChanged, next, previous);
+				} while (current != previous);
 			}
 		}
 
@@ -52,10 +52,10 @@ namespace BraraLio {
 			set {
 				// Compare against the stored value before overwriting it, so listeners fire only
 				// when CompareTo reports a difference.
-				bool _if = !(0 == value.CompareTo(Value));
+				bool changed = !(0 == value.CompareTo(Value));
 
 				attributeMap[key] = value;
-				if (_if) {
+				if (changed) {
 					FireEventChanged();
 				}
 			}
@@ -67,8 +67,8 @@ namespace BraraLio {
 		/// </summary>
 		public void FireEventChanged()
 		{
-			if (this.f != null) {
-				this.f (attributeMap, key, Value);
+			if (this.valueChanged != null) {
+				this.valueChanged (attributeMap, key, Value);
 			}
 		}
 	}

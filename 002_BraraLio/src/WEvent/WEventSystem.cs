@@ -40,12 +40,12 @@ namespace WEvent
             {
                 router.Add(key, null);
             }
-            var tmp = router[key];
+            var current = router[key];
             // Rejects a listener whose delegate type differs from the one already stored, e.g.
             // Action<int> on a key holding Action<string>.
-            if (tmp != null && tmp.GetType() != listener.GetType())
+            if (current != null && current.GetType() != listener.GetType())
             {
-                throw new Exception(string.Format("Try to add not correct event {0}. Current type is {1}, adding type is {2}.", key, tmp.GetType().Name, listener.GetType().Name));
+                throw new Exception(string.Format("Try to add not correct event {0}. Current type is {1}, adding type is {2}.", key, current.GetType().Name, listener.GetType().Name));
             }
         }
 
@@ -56,10 +56,10 @@ namespace WEvent
             {
                 return false;
             }
-            var tmp = router[key];
-            if (tmp != null && tmp.GetType() != listener.GetType())
+            var current = router[key];
+            if (current != null && current.GetType() != listener.GetType())
             {
-                throw new Exception(string.Format("Remove listener {0} failed, Current type is {1}, adding type is {2}.", key, tmp.GetType().Name, listener.GetType().Name));
+                throw new Exception(string.Format("Remove listener {0} failed, Current type is {1}, adding type is {2}.", key, current.GetType().Name, listener.GetType().Name));
             }
             return true;
         }
@@ -174,14 +174,14 @@ namespace WEvent
         /// </summary>
         public void triggerEventListener(TKey key, params object[] args)
         {
-            Delegate tmpEvent;
-            if (!router.TryGetValue(key, out tmpEvent))
+            Delegate listeners;
+            if (!router.TryGetValue(key, out listeners))
             {
                 return;
             }
             // Snapshot of listeners, so handlers added or removed during the loop do not change
             // this round.
-            var delegates = tmpEvent.GetInvocationList();
+            var delegates = listeners.GetInvocationList();
             for (int i = 0; i < delegates.Length; i++)
             {
                 try
