@@ -29,7 +29,7 @@ public class WorldMap : MonoBehaviour
 
 	public GameObject basicPrefab;
 	GameObject bgRoot;
-	GameObject temp;
+	GameObject spawnedObject;
 
 	public RectTransform level;
     public List<UILevelButtonGO> levelList;
@@ -141,7 +141,7 @@ public class WorldMap : MonoBehaviour
 
 		basicPrefab = new GameObject("bgObject");
 
-		SpriteRenderer sprRender = basicPrefab.AddComponent<SpriteRenderer>();
+		basicPrefab.AddComponent<SpriteRenderer>();
 
 
 		Roadprefab = new GameObject("Road");
@@ -163,8 +163,8 @@ public class WorldMap : MonoBehaviour
 				// for the whole session.
 				if(bgprefab.prefab.tag == "cloud")
 				{
-					temp = Lean.LeanPool.Spawn(bgprefab.prefab,bgprefab.position + this.transform.position ,bgprefab.rotation, bgRoot.transform); 
-					temp.transform.localScale = bgprefab.scale;
+					spawnedObject = Lean.LeanPool.Spawn(bgprefab.prefab,bgprefab.position + this.transform.position ,bgprefab.rotation, bgRoot.transform); 
+					spawnedObject.transform.localScale = bgprefab.scale;
 				}
 				else
 				{
@@ -189,7 +189,7 @@ public class WorldMap : MonoBehaviour
 
 		// Reset so the first visibility pass does not see the last cloud spawned above as a spawn
 		// result.
-		temp = null;
+		spawnedObject = null;
 
 		float halfWidth = Camera.main.orthographicSize * Camera.main.aspect;
 
@@ -216,7 +216,6 @@ public class WorldMap : MonoBehaviour
 		
 		sum = bgobject.Count;
 
-		float tempf = -offset;
 		Vector3 pos = origin;
 				pos.x = -offset;
 				pos.y = 0;
@@ -246,13 +245,13 @@ public class WorldMap : MonoBehaviour
 			{
 				spawnBGObject (bgobject[i],pos);
 
-				// spawnBGObject reports its result through the temp field. It is null when a level
-				// object is beyond the max stage, and such keys are then neither active nor
+				// spawnBGObject reports its result through the spawnedObject field. It is null when a
+				// level object is beyond the max stage, and such keys are then neither active nor
 				// deactive, so they are never spawned later.
-				if(temp != null)
+				if(spawnedObject != null)
 				{
-					activeBgobject.Add(temp);
-					objectDict.Add (bgobject[i],temp);
+					activeBgobject.Add(spawnedObject);
+					objectDict.Add (bgobject[i],spawnedObject);
 					activeBgobjectKey.Add (bgobject[i]);
 				}
 			}
@@ -279,8 +278,7 @@ public class WorldMap : MonoBehaviour
 			return;
 		}
 		float offsetCache = offset;
-		Vector3 tempPos = Vector3.zero;
-			tempPos = origin;
+		Vector3 tempPos = origin;
 			tempPos.x =  -offsetCache;
 			tempPos.y =  0;
 
@@ -351,10 +349,10 @@ public class WorldMap : MonoBehaviour
 			{
 				spawnBGObject (wmobj,pos2);
 				
-				if(temp != null)
+				if(spawnedObject != null)
 				{
-					activeBgobject.Add(temp);
-					objectDict.Add (wmobj,temp);
+					activeBgobject.Add(spawnedObject);
+					objectDict.Add (wmobj,spawnedObject);
 					
 					objectDict[wmobj].transform.localPosition = wmobj.position + pos2;
 
@@ -376,21 +374,21 @@ public class WorldMap : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Writes the spawned object to temp, or null for an out-of-range level. Callers read temp
-	/// right after the call.
+	/// Writes the spawned object to spawnedObject, or null for an out-of-range level. Callers
+	/// read spawnedObject right after the call.
 	/// </summary>
 	private void spawnBGObject(WMObject bgobject, Vector3 newPos)
 	{
 		if(bgobject is WMBGObject)
 		{
-			temp = Lean.LeanPool.Spawn (basicPrefab,bgobject.position + newPos, bgobject.rotation,bgRoot.transform);
-			temp.GetComponent<SpriteRenderer>().sprite =  world.worldMapData.sprites[(bgobject as WMBGObject).spriteID];
-			temp.transform.localScale = bgobject.scale;
+			spawnedObject = Lean.LeanPool.Spawn (basicPrefab,bgobject.position + newPos, bgobject.rotation,bgRoot.transform);
+			spawnedObject.GetComponent<SpriteRenderer>().sprite =  world.worldMapData.sprites[(bgobject as WMBGObject).spriteID];
+			spawnedObject.transform.localScale = bgobject.scale;
 		}
 		else if(bgobject is WMBGPrefabObject)
 		{
-			temp = Lean.LeanPool.Spawn((bgobject as WMBGPrefabObject).prefab,bgobject.position+ newPos,bgobject.rotation,bgRoot.transform); 
-			temp.transform.localScale = bgobject.scale;
+			spawnedObject = Lean.LeanPool.Spawn((bgobject as WMBGPrefabObject).prefab,bgobject.position+ newPos,bgobject.rotation,bgRoot.transform); 
+			spawnedObject.transform.localScale = bgobject.scale;
 		}
 		else if(bgobject is WMLevelObject)
 		{
@@ -403,21 +401,21 @@ public class WorldMap : MonoBehaviour
 		float textureWidth = (float)t.width / (float)t.height * world.worldMapData.lineWidth;
 
 
-		// Levels past maxStageData are not shown at all, and the caller gets temp = null.
+		// Levels past maxStageData are not shown at all, and the caller gets spawnedObject = null.
 		if(bgObject.levelID > GameManager.maxStageData)
 		{
-			temp = null;
+			spawnedObject = null;
 			return;
 		}
 
-		temp = Lean.LeanPool.Spawn(LevelIcon);
+		spawnedObject = Lean.LeanPool.Spawn(LevelIcon);
 		// Pooled icons are spawned without a parent or position and then placed here in bgRoot
 		// local space.
-		temp.transform.parent = bgRoot.transform;
-		temp.transform.localPosition = bgObject.position + newPos;
-		temp.transform.localScale = Vector3.one;
+		spawnedObject.transform.parent = bgRoot.transform;
+		spawnedObject.transform.localPosition = bgObject.position + newPos;
+		spawnedObject.transform.localScale = Vector3.one;
 
-		UILevelButtonGO levelGO = temp.GetComponent<UILevelButtonGO>();
+		UILevelButtonGO levelGO = spawnedObject.GetComponent<UILevelButtonGO>();
 
 		// UILevelButtonGO takes a zero-based ID while levelID is one-based.
 		levelGO.SetLevelID(bgObject.levelID - 1);
@@ -445,9 +443,8 @@ public class WorldMap : MonoBehaviour
 				if(GameManager.lastUnlockLevelID > 0)
 					tempMaxStage -= 1;
 				
-				// levelID - 1 + 1 is simply levelID. A road is drawn open only when the
-				// tempMaxStage count reaches this level.
-				if( tempMaxStage< (bgObject.levelID - 1 +1))
+				// A road is drawn open only when the tempMaxStage count reaches this level.
+				if( tempMaxStage< bgObject.levelID)
 				{
 					road.UpdatePos(false);
 				}
@@ -811,7 +808,7 @@ public class WorldMap : MonoBehaviour
 				if(bgObject.levelID > GameManager.maxStageData)
 					continue;
 
-				GameObject go = MonoBehaviour.Instantiate(LevelIcon) as GameObject;
+				GameObject go = MonoBehaviour.Instantiate(LevelIcon);
 				
 				// Icons are parented to the column given by the integer part of their x position,
 				// so x must lie in [0, viewSize).
@@ -860,7 +857,7 @@ public class WorldMap : MonoBehaviour
 						if(GameManager.lastUnlockLevelID > 0)
 							tempMaxStage -= 1;
 						
-						if( tempMaxStage< (bgObject.levelID - 1 +1))
+						if( tempMaxStage< bgObject.levelID)
 						{
 							road.UpdatePos(false);
 						}

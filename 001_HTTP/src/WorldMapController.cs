@@ -123,9 +123,9 @@ public class WorldMapController : MonoBehaviour, IPointerDownHandler, IPointerCl
                     lbtn.OnPointerClick(eventData);
                     GameManager.currentDataIdx = -1;
                     GameManager.currentLevelIdx = lbtn.levelID;
-                    // When the daily chance check fails, dialog 0 opens instead.
+                    // When the daily chance check fails, the ready dialog opens instead.
                     if (!UIMainControl.instance.checkDailyChance()) {
-                        UIMainControl.instance.OpenDialog(0);
+                        UIMainControl.instance.OpenDialog((int)DialogIndex.READY);
                     }
                 }
             }

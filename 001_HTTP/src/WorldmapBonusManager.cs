@@ -85,8 +85,6 @@ public class WorldmapBonusManager : MonoBehaviour
 
     IEnumerator startDirector()
     {
-        var waitFrame = new WaitForSeconds(1.0f);
-
         int phaseNo = 0;
         float holdingBeganTime = Time.time;
         float checkTimeElapsed = Time.time;
@@ -162,7 +160,7 @@ public class WorldmapBonusManager : MonoBehaviour
                                 bool isFromLeft = 0.5f <= UnityEngine.Random.value;
 
                                 newWorldChCtrl.Reset(WorldMapInst, DestroyEffectPooler, isFromLeft, chDataRawRecord,
-                                        0.0f + shuffleAppearanceYOffsetList[closureIdx],
+                                        shuffleAppearanceYOffsetList[closureIdx],
                                         UnityEngine.Random.Range(RandomMinRangeJump, RandomMaxRangeJump),
                                         UnityEngine.Random.Range(RandomMinRangeVelocity, RandomMaxRangeVelocity),
                                         () =>

@@ -122,8 +122,7 @@ public class WorldmapCharControl : MonoBehaviour
             transform.position = vec2Cache;
             rid2d.MovePosition(vec2Cache);
         }
-        var questCompleteItem = chDataRawRecord.Prefab;
-        skel.Skeleton.SetSkin(questCompleteItem);
+        skel.Skeleton.SetSkin(chDataRawRecord.Prefab);
 
         this.moveForce = moveForce;
         this.jumpForce = jumpForce;
@@ -170,9 +169,9 @@ public class WorldmapCharControl : MonoBehaviour
                     lastPointerDownInfo.IsHandled = true;
 
                     posCache = transform.position;
-                    var newWorldChCtrl = destroyEffPooler.FastSpawn(posCache, Quaternion.identity, destroyEffPooler.transform)
+                    var destroyEffect = destroyEffPooler.FastSpawn(posCache, Quaternion.identity, destroyEffPooler.transform)
                         .GetComponent<LeanPoolAutoDespawnShuriken>();
-                    newWorldChCtrl.InitPooler(destroyEffPooler);
+                    destroyEffect.InitPooler(destroyEffPooler);
 
                     if (onPointerClick != null)
                     {

@@ -43,7 +43,7 @@ public class mpplayer : MonoBehaviour, MPUpdateListener
   public static Dictionary<string, float> _finishTimes;
   public static List<GooglePlayGames.BasicApi.Multiplayer.Participant> mpPlayerList;
 
-  private float _nextCarAngleTarget = (float)Mathf.PI;
+  private float _nextCarAngleTarget = Mathf.PI;
   private Vector2 _startingPoint = new Vector2(-5.128325f, -0.2935925f);
   private float _startingPointYOffset = 0.2f;
 	private float _nextTimeoutCheck = 0;
@@ -240,7 +240,7 @@ public class mpplayer : MonoBehaviour, MPUpdateListener
       // Each index starts 0.2 higher. For i = 2, y = -0.2935925 + 0.4 = 0.1064075.
       Vector3 playerStart = new Vector3(_startingPoint.x, _startingPoint.y + i * _startingPointYOffset, 0);
       if (partId != _myParticipantId) {
-        GameObject obj = Instantiate(opponentPrefab, playerStart, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(opponentPrefab, playerStart, Quaternion.identity);
         OpponentPlayer script = obj.GetComponent<OpponentPlayer>();
         script.SetCarNumber(i+1);
         _opponentScripts[partId] = script;
