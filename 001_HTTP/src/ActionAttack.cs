@@ -76,7 +76,7 @@ public class ActionAttack : MonoBehaviour , IActionRecive , ISaveRestore {
 			{
 				timer = 0f;
 
-				GameObject go = (GameObject) Instantiate(bullet);
+				GameObject go = Instantiate(bullet);
 				go.transform.parent = transform.parent;
 				go.transform.localRotation = transform.localRotation;
 				go.transform.position = transform.position;

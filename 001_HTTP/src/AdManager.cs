@@ -428,13 +428,13 @@ public class AdManager : MonoBehaviour
     {
         Vungle.setLogEnable(true);
 
-        if (acs == null)
+        if (vungleLogHandler == null)
         {
-            acs = (obj) =>
+            vungleLogHandler = (obj) =>
             {
             };
         }
-        Vungle.onLogEvent += acs;
+        Vungle.onLogEvent += vungleLogHandler;
 
         Vungle.init("YOUR_VUNGLE_ANDROID_APP_ID", "YOUR_VUNGLE_IOS_APP_ID", string.Empty);
 
@@ -841,29 +841,22 @@ public class AdManager : MonoBehaviour
     {
         // Each SDK is initialized on its own frame, in the order AdMob, InMobi, AdColony, Vungle,
         // Tapjoy, Tnk, Unity Ads.
-        var t = Time.realtimeSinceStartup;
         InitAdmob();
         yield return null;
-        t = Time.realtimeSinceStartup;
         initInMobi();
         yield return null;
-        t = Time.realtimeSinceStartup;
         initAdColony();
 
         yield return null;
-        t = Time.realtimeSinceStartup;
         initVungle();
         yield return null;
 
-        t = Time.realtimeSinceStartup;
         initTapjoy();
         yield return null;
 
-        t = Time.realtimeSinceStartup;
         initTnk();
         yield return null;
 
-        t = Time.realtimeSinceStartup;
         initUnityAD();
         yield return null;
 
@@ -1013,7 +1006,7 @@ public class AdManager : MonoBehaviour
 
 
     #region 광고별 오퍼 월 출력 함수
-    private static Action<string> acs;
+    private static Action<string> vungleLogHandler;
     /// <summary>
     /// Vungle 트리거
     /// </summary>

@@ -50,7 +50,7 @@ public class CameraWorldBGManager : MonoBehaviour {
 			int selObject = Random.Range(0, prefabs.Length);
 			
 
-			GameObject clone = (GameObject) Instantiate(prefabs[selObject]);
+			GameObject clone = Instantiate(prefabs[selObject]);
 			bgObjects[i].depth = Random.Range(1f,2f);
 			// Deeper items drift slower for parallax.
 			bgObjects[i].speed = Random.Range(0.1f,1f)/bgObjects[i].depth;

@@ -166,7 +166,7 @@ public class CharControl : MonoBehaviour
 
 			if (bounceHori != 0f)
 			{
-				rid2d.velocity = new Vector2(bounceHori * 1f, rid2d.velocity.y);
+				rid2d.velocity = new Vector2(bounceHori, rid2d.velocity.y);
 				bounceHori = 0f;
 			}
 		}
@@ -445,8 +445,8 @@ public class CharControl : MonoBehaviour
 			effectAnim[0].SetTrigger("reset");
 			useItem = false;
 
-			int tile = GameManager.instance.UseItem();
-			if (tile == 70)
+			int itemGid = GameManager.instance.UseItem();
+			if (itemGid == GameManager.GID_ITEM_PUSH_SIDE)
 			{
 				rid2d.velocity = Vector2.zero;
 				if (left == true)
@@ -466,7 +466,7 @@ public class CharControl : MonoBehaviour
 				useItemWorking = true;
 				useDrag = false;
 			}
-			else if (tile == 71)
+			else if (itemGid == GameManager.GID_ITEM_PUSH_UP)
 			{
 				effectAnim[1].transform.rotation = Quaternion.Euler(0f, 0f, 90f);
 				effectAnim[1].SetTrigger("action");
@@ -475,13 +475,13 @@ public class CharControl : MonoBehaviour
 				useItemWorking = true;
 				useDrag = false;
 			}
-			else if (tile == 76)
+			else if (itemGid == GameManager.GID_ITEM_TELEPORT)
 			{
 				//텔레포트
 				SoundManager.Instance.PlaySFX("53", 1f);
 				rid2d.position = GameManager.instance.lastItemGO.transform.position;
 			}
-			else if (tile == 77)
+			else if (itemGid == GameManager.GID_ITEM_DASH)
 			{
 				//대쉬
 				SoundManager.Instance.PlaySFX("54", 1f);
@@ -512,10 +512,9 @@ public class CharControl : MonoBehaviour
 
 		if (useItemWorking == true)
 		{
-			Vector2 velocity2 = rid2d.velocity;
 			// While an item push or wall jump is active, drag stays off. Steering against the
 			// motion ends the push. No input keeps it going.
-			if (Mathf.Sign(velocity2.x) != Mathf.Sign(h) && h != 0f)
+			if (Mathf.Sign(rid2d.velocity.x) != Mathf.Sign(h) && h != 0f)
 			{
 				useItemWorking = false;
 				useDrag = true;
@@ -787,7 +786,7 @@ public class CharControl : MonoBehaviour
 						// (-0.707, 0.707). The launch velocity is then about (-2.83, 2.83), and
 						// the body starts 0.48 units from the cannon centre along that line.
 						model.rotation = Quaternion.Euler(0f, yAngle, degree);
-						effectOffset = (Vector2)(model.rotation * Vector3.right);
+						effectOffset = model.rotation * Vector3.right;
 
 						rid2d.velocity = effectOffset * 4f;
 						rid2d.position = tile.transform.position + (Vector3)effectOffset * 0.48f + (Vector3)dirOffset;
@@ -807,7 +806,7 @@ public class CharControl : MonoBehaviour
 
 					if (downTile != null)
 					{
-						if (downTile.gid == 70 || downTile.gid == 71 || downTile.gid == 72 || downTile.isObject == true)
+						if (downTile.gid == GameManager.GID_ITEM_PUSH_SIDE || downTile.gid == GameManager.GID_ITEM_PUSH_UP || downTile.gid == GameManager.GID_ITEM_SHIELD || downTile.isObject == true)
 						{
 							downTile = null;
 						}

@@ -130,13 +130,9 @@ public class CommonObtainDirector : MonoBehaviour {
 		while(period > (time += Time.deltaTime)) {
 			float norm = time / period;
 
-			AnimationCurve weightCurve = this.WeightCurve;
-			AnimationCurve wingForceCurve = this.WingForceCurve;
-			AnimationCurve distCurve = this.DistCurve;
-			
-			float weight = weightCurve.Evaluate(norm);
-			float wingForce = wingForceCurve.Evaluate(norm);
-			float distN = distCurve.Evaluate(norm);
+			float weight = WeightCurve.Evaluate(norm);
+			float wingForce = WingForceCurve.Evaluate(norm);
+			float distN = DistCurve.Evaluate(norm);
 			bool isNegDist = (0f > distN) ? true : false;
 
 			// 보정된 포지션

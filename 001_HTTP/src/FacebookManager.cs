@@ -299,14 +299,14 @@ public class FacebookManager
 
 	public static void RefreshFBLoginRewardIconActive()
 	{
-		if (Application.loadedLevel == 3)
+		if (Application.loadedLevel == (int)SCENE_INDEX.INGAME)
 		{
 			// The reward icon is shown only while neither the SDK session nor the saved flag says
 			// the player has logged in.
 			bool active = !FB.IsLoggedIn && !PlayerData.instance.IsFacebookLogin;
 			GameManager.instance.RankFBLoginRewardIcon.SetActive(active);
 		}
-		else if (null == UIIntro.instance || Application.loadedLevel == 2)
+		else if (null == UIIntro.instance || Application.loadedLevel == (int)SCENE_INDEX.MAIN)
 		{
 			bool active = !FB.IsLoggedIn && !PlayerData.instance.IsFacebookLogin;
 			if (null != UIMainControl.instance)
@@ -361,20 +361,20 @@ public class FacebookManager
 		// At most 200 friends are requested, each with a picture and a name.
 		param.Add("fields", "picture,friends.limit(200){picture,name},name,first_name");
 
-		FB.API("/me", HttpMethod.GET, (IGraphResult r2) => {
-			if (string.IsNullOrEmpty(r2.Error) && !r2.Cancelled)
+		FB.API("/me", HttpMethod.GET, (IGraphResult result) => {
+			if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
 			{
 				try
 				{
 					UserProfile local = new UserProfile();
 
 					// 페이스 북의 고유 아이디을 써야함
-					local.id = (string)r2.ResultDictionary["id"];
+					local.id = (string)result.ResultDictionary["id"];
 
 					// 게임에서 쓸 이름을 넣어줌, 초기값은 페이스북 이름
-					local.userName = (string)r2.ResultDictionary["name"];
+					local.userName = (string)result.ResultDictionary["name"];
 
-					Dictionary<string, object> pic = (Dictionary<string, object>)r2.ResultDictionary["picture"];
+					Dictionary<string, object> pic = (Dictionary<string, object>)result.ResultDictionary["picture"];
 					bool IsSilhouette = (bool)((Dictionary<string, object>)pic["data"])["is_silhouette"];
 					string imageURL = IsSilhouette ? null : (string)((Dictionary<string, object>)pic["data"])["url"];
 					local.imageURL = imageURL;
@@ -385,10 +385,10 @@ public class FacebookManager
 
 					PlayerData.friends = new List<UserProfile>();
 					List<string> friendList = new List<string>();
-					if (r2.ResultDictionary.ContainsKey("friends"))
+					if (result.ResultDictionary.ContainsKey("friends"))
 					{
 
-						Dictionary<string, object> friends = (Dictionary<string, object>)r2.ResultDictionary["friends"];
+						Dictionary<string, object> friends = (Dictionary<string, object>)result.ResultDictionary["friends"];
 						List<object> friendData = (List<object>)friends["data"];
 
 						foreach (var fd in friendData)
@@ -593,7 +593,7 @@ public class FacebookManager
 		// loads, so the reloaded scene creates its own.
 		GameObject.Destroy(SingletonObject.instance.gameObject);
 		GameManager.lastUnlockLevelID = -1;
-		Application.LoadLevel(1);
+		Application.LoadLevel((int)SCENE_INDEX.INTRO);
 	}
 
 	/// <summary>
@@ -703,13 +703,11 @@ public class FacebookManager
 
 		string apiPath = "me/invitable_friends?limit=200";
 
-		HttpMethod hm = HttpMethod.GET;
-
-		FB.API(apiPath, hm, (IGraphResult r2) =>
+		FB.API(apiPath, HttpMethod.GET, (IGraphResult result) =>
 		{
 			// The flag is cleared before the callbacks run, so a callback can start a new fetch.
 			isGetTaggableFriendsRunning = false;
-			if (r2.Cancelled || !string.IsNullOrEmpty(r2.Error))
+			if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
 			{
 				while (GetTaggableFriendCallbacks.Count > 0)
 				{
@@ -722,7 +720,7 @@ public class FacebookManager
 			{
 				PlayerData.noappfriends.Clear();
 
-				List<object> invidata = (List<object>)r2.ResultDictionary["data"];
+				List<object> invidata = (List<object>)result.ResultDictionary["data"];
 				foreach (var invitable in invidata)
 				{
 					Dictionary<string, object> inv = (Dictionary<string, object>)invitable;

@@ -32,12 +32,12 @@ public class UISplash : MonoBehaviour
                 // 1440x2560 becomes 1280x2275.
                 width = (Screen.width <= 1280) ? Screen.width : 1280;
             }
-            Screen.SetResolution((int)width, (int)(width * aspect), true);
+            Screen.SetResolution(width, (int)(width * aspect), true);
         }
         yield return new WaitForSeconds(0.5f);
         Logo.enabled = true;
         yield return new WaitForSeconds(1f);
-        Application.LoadLevel(1);
+        Application.LoadLevel((int)SCENE_INDEX.INTRO);
 	}
 	
 	// Update is called once per frame
