@@ -30,7 +30,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public const int MAXIMUM_STAMP = 10;
 	/// <summary>
-	/// Seconds per refilled stamp. Callers multiply it by 10000000L to get ticks.
+	/// Seconds per refilled stamp. Callers multiply it by TimeSpan.TicksPerSecond to get ticks.
 	/// </summary>
 	public const int STAMP_CHARGE_SECOND = 600;
 	/// <summary>
@@ -669,7 +669,7 @@ public class GameManager : MonoBehaviour
 			return null;
 		}
 
-		GameObject go = Instantiate(prefab, position, Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(prefab, position, Quaternion.identity);
 		go.transform.SetParent(tileRoot);
 		go.name = prefab.name + "_" + x + "_" + y;
 
@@ -785,7 +785,7 @@ public class GameManager : MonoBehaviour
 		startPoint = isMultiPlayGame ? map.mpSpawnPoint[Mathf.Max(0, UIMultiplay.currentMyID)] : map.spawnPoint;
 
 		GameObject prefab = Resources.Load<GameObject>(PLAYER_PREFAB);
-		player = Instantiate(prefab, startPoint, Quaternion.identity) as GameObject;
+		player = Instantiate(prefab, startPoint, Quaternion.identity);
 		player.name = prefab.name;
 		charControl = player.GetComponent<CharControl>();
 		playerRigid = player.GetComponent<Rigidbody2D>();

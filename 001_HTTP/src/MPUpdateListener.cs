@@ -5,8 +5,8 @@ public interface MPUpdateListener
 {
 	void LeftRoomConfirmed();
 	void PlayerLeftRoom(string participantId);
-	void UpdateReceived(string senderId, float posX, float posY, float velX, float velY, float rotZ);
-	void UpdateForceReceived(string senderId, float posX, float posY, float velX, float velY, float rotZ);
+	void UpdateReceived(string senderId, float posX, float posY, float velX, float velY, float rotY);
+	void UpdateForceReceived(string senderId, float posX, float posY, float velX, float velY, float rotY);
 	void PlayerFinished(string senderId, float finalTime);
 	void UpdateAnimation(string senderId, int animState);
 	void UpdateState(string senderId, int state);

@@ -156,7 +156,7 @@ public class MapController : MonoBehaviour, IPointerDownHandler, IPointerClickHa
 				Levelcons[i].OnPointerClick(eventData);
 
 				GameManager.currentLevelIdx = Levelcons[i].levelID;
-				UIMainControl.instance.OpenDialog(0);
+				UIMainControl.instance.OpenDialog((int)DialogIndex.READY);
 				break;
 			}
 		}

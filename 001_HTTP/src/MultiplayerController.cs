@@ -113,8 +113,7 @@ public class MultiplayerController : RealTimeMultiplayerListener
 	private void StartMatchMakingFriend()
 	{
 		showingWaitingRoom = false;
-		// Same 1 to 7 opponent range as the quick-game fields, written here as literals.
-		PlayGamesPlatform.Instance.RealTime.CreateWithInvitationScreen(1, 7, this.gameVariation, this);
+		PlayGamesPlatform.Instance.RealTime.CreateWithInvitationScreen(this.minimumOpponents, this.maximumOpponents, this.gameVariation, this);
 	}
 
 	public void LeaveGame()
@@ -129,7 +128,7 @@ public class MultiplayerController : RealTimeMultiplayerListener
 		}
 	}
 
-	public void SendMyUpdate(float posX, float posY, Vector2 velocity, float rotZ)
+	public void SendMyUpdate(float posX, float posY, Vector2 velocity, float rotY)
 	{
 		_updateMessage.Clear();
 		_updateMessage.Add(_protocolVersion);
@@ -138,13 +137,13 @@ public class MultiplayerController : RealTimeMultiplayerListener
 		_updateMessage.AddRange(BitConverter.GetBytes(posY));
 		_updateMessage.AddRange(BitConverter.GetBytes(velocity.x));
 		_updateMessage.AddRange(BitConverter.GetBytes(velocity.y));
-		_updateMessage.AddRange(BitConverter.GetBytes(rotZ));
+		_updateMessage.AddRange(BitConverter.GetBytes(rotY));
 		byte[] update = _updateMessage.ToArray();
 
 		PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, update);
 	}
 
-	public void SendForceUpdate(float posX, float posY, Vector2 velocity, float rotZ)
+	public void SendForceUpdate(float posX, float posY, Vector2 velocity, float rotY)
 	{
 		_updateMessage.Clear();
 		_updateMessage.Add(_protocolVersion);
@@ -155,7 +154,7 @@ public class MultiplayerController : RealTimeMultiplayerListener
 		_updateMessage.AddRange(BitConverter.GetBytes(posY));
 		_updateMessage.AddRange(BitConverter.GetBytes(velocity.x));
 		_updateMessage.AddRange(BitConverter.GetBytes(velocity.y));
-		_updateMessage.AddRange(BitConverter.GetBytes(rotZ));
+		_updateMessage.AddRange(BitConverter.GetBytes(rotY));
 		byte[] update = _updateMessage.ToArray();
 
 		PlayGamesPlatform.Instance.RealTime.SendMessageToAll(false, update);
@@ -312,7 +311,7 @@ public class MultiplayerController : RealTimeMultiplayerListener
 	{
 		// first byte is the protocol version
 		byte protocolVersion = data[0];
-		byte messageType = (byte) data[1];
+		byte messageType = data[1];
 
 		// Both update types share the 22-byte layout. Offsets 2, 6, 10, 14 and 18 hold the five
 		// floats in send order.
@@ -322,17 +321,17 @@ public class MultiplayerController : RealTimeMultiplayerListener
 			float posY = BitConverter.ToSingle(data, 6);
 			float velX = BitConverter.ToSingle(data, 10);
 			float velY = BitConverter.ToSingle(data, 14);
-			float rotZ = BitConverter.ToSingle(data, 18);
+			float rotY = BitConverter.ToSingle(data, 18);
 
 			if(updateListener != null)
 			{
 				if(messageType == 'U')
 				{
-					updateListener.UpdateReceived(senderId, posX, posY, velX, velY, rotZ);
+					updateListener.UpdateReceived(senderId, posX, posY, velX, velY, rotY);
 				}
 				else
 				{
-					updateListener.UpdateForceReceived(senderId, posX, posY, velX, velY, rotZ);
+					updateListener.UpdateForceReceived(senderId, posX, posY, velX, velY, rotY);
 				}
 			}
 		}
@@ -357,7 +356,7 @@ public class MultiplayerController : RealTimeMultiplayerListener
 
 		else if(messageType == 'A' && data.Length == 3)
 		{	
-			int animID = (int) data[2];
+			int animID = data[2];
 
 			if(updateListener != null)
 				updateListener.UpdateAnimation(senderId, animID);

@@ -482,10 +482,9 @@ public class PlayerData
 		}
 
 		if (item.priceCash > 0f) {
-			Item marketItem = item;
 			MarketManager.BuyProduct(item.id,(payData) => {
 				if (payData != null) {
-					instance.Moonstone += marketItem.qty;
+					instance.Moonstone += item.qty;
 					SaveData ();
 				}
 				callback(payData);
@@ -534,10 +533,10 @@ public class PlayerData
 
 	public static bool UpdatePostTime(){
 		long now = UnbiasedTime.Instance.Now().Ticks;
-		if (now - instance.LastPostUseTime >= (10000000L * GameManager.STAMP_CHARGE_SECOND)) {
-			long charged = (now - instance.LastPostUseTime) / (10000000L * GameManager.STAMP_CHARGE_SECOND);
+		if (now - instance.LastPostUseTime >= (TimeSpan.TicksPerSecond * GameManager.STAMP_CHARGE_SECOND)) {
+			long charged = (now - instance.LastPostUseTime) / (TimeSpan.TicksPerSecond * GameManager.STAMP_CHARGE_SECOND);
 			BuyPost (Mathf.Min ((int)charged, GameManager.MAXIMUM_STAMP));
-			instance.LastPostUseTime += charged * (10000000L * GameManager.STAMP_CHARGE_SECOND);
+			instance.LastPostUseTime += charged * (TimeSpan.TicksPerSecond * GameManager.STAMP_CHARGE_SECOND);
 			SaveData ();
 			return true;
 		}
@@ -546,7 +545,7 @@ public class PlayerData
 	public static long GetStampFullLeftTicks(){
 		if (instance.Post < GameManager.MAXIMUM_STAMP) {
 			long now = UnbiasedTime.Instance.Now().Ticks;
-			long leftTics = (GameManager.MAXIMUM_STAMP - instance.Post) * (10000000L * GameManager.STAMP_CHARGE_SECOND) - (now - instance.LastPostUseTime);
+			long leftTics = (GameManager.MAXIMUM_STAMP - instance.Post) * (TimeSpan.TicksPerSecond * GameManager.STAMP_CHARGE_SECOND) - (now - instance.LastPostUseTime);
 			return leftTics;
 		}
 		return 0;
@@ -731,7 +730,7 @@ public class PlayerData
 	public static void UpgradeMapData() {
 		if(instance.AppDataVer >= GameManager.DATAVER)
 			return;
-		var arr = new Dictionary<int, int> {
+		var newMapByOld = new Dictionary<int, int> {
 			{ 1, 3},
 			{ 2, 4},
 			{ 3, 7},
@@ -883,9 +882,9 @@ public class PlayerData
 		foreach(int map in order) {
 			LevelStatus ls = instance.GetLevelStatus(map - 1);
 			if(ls != null) {
-				if (maxIndex < arr[map] - 1)
-					maxIndex = arr[map] - 1;
-				ls.levelidx = arr[map] - 1;
+				if (maxIndex < newMapByOld[map] - 1)
+					maxIndex = newMapByOld[map] - 1;
+				ls.levelidx = newMapByOld[map] - 1;
 				ls.needUpdate = true;
 			}
 		}

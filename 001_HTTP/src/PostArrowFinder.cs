@@ -26,7 +26,7 @@ public class PostArrowFinder : MonoBehaviour
     {
         thisRectTrans = GetComponent<RectTransform>();
         // The root canvas rect is used to test whether the box lies on screen.
-        canvasRectTrans = (thisRectTrans.root as Transform ).GetComponent<RectTransform>();
+        canvasRectTrans = thisRectTrans.root.GetComponent<RectTransform>();
         playerTrans = GameManager.instance.player.transform;
         arrowImage = GetComponentInChildren<Image>();
 
@@ -83,11 +83,11 @@ public class PostArrowFinder : MonoBehaviour
 
                 // Direction runs from camera to box reversed, but the line through the camera
                 // centre is the same either way.
-                Vector2 playerToBox = (Vector2)mainCamTrans.position - postPos;
+                Vector2 boxToCamera = (Vector2)mainCamTrans.position - postPos;
 
                 // Zero x gives an infinite slope; the up and down branches then divide by it and
                 // put x at zero.
-                float slope = playerToBox.y / playerToBox.x;
+                float slope = boxToCamera.y / boxToCamera.x;
 
                 //left
                 if (postPos.x < worldLeft)
@@ -137,7 +137,7 @@ public class PostArrowFinder : MonoBehaviour
                 ResultPos = ResultPos + (Vector2)mainCamTrans.position;
                 thisRectTrans.position = RectTransformUtility.WorldToScreenPoint(mainCam, ResultPos);
                 // Rotates the arrow to face along the camera-to-box line.
-                thisRectTrans.localRotation = Quaternion.Euler(0, 0, SignedAngle(playerToBox.normalized, Vector2.left));
+                thisRectTrans.localRotation = Quaternion.Euler(0, 0, SignedAngle(boxToCamera.normalized, Vector2.left));
             }
             else
             {

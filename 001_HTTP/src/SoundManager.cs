@@ -94,7 +94,7 @@ public class SoundManager : MonoBehaviour
 			ResourceRequest request = Resources.LoadAsync("SoundManager", typeof(GameObject));
 			yield return request;
 
-			instance = ((GameObject)GameObject.Instantiate( request.asset as GameObject)).GetComponent<SoundManager>();
+			instance = GameObject.Instantiate( request.asset as GameObject).GetComponent<SoundManager>();
 			instance.gameObject.name = instance.GetType().Name;
 			yield return 0;
 		}
@@ -130,9 +130,9 @@ public class SoundManager : MonoBehaviour
             // Unknown IDs and other errors are swallowed, so a bad ID plays nothing.
             try {
                 if (checkAudioDuplicate(ID)) {
-                    AudioClip source = soundDataDict[ID];
-                    if (source) {
-                        FXSourceInst.PlayOneShot(source, volume);
+                    AudioClip clip = soundDataDict[ID];
+                    if (clip) {
+                        FXSourceInst.PlayOneShot(clip, volume);
                     }
                 }
             } catch (Exception) {
@@ -171,8 +171,7 @@ public class SoundManager : MonoBehaviour
             return false;
         } else {
             holdingAudioID.Add(ID);
-            IEnumerator crtHoldingAudioDuplicateRoutine = crtHoldingAudioDuplicate(ID);
-            holdingAudioDuplicates.Add(crtHoldingAudioDuplicateRoutine);
+            holdingAudioDuplicates.Add(crtHoldingAudioDuplicate(ID));
             return true;
         }
     }

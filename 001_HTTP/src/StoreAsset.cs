@@ -24,7 +24,7 @@ public class StoreAsset : IStoreAssets {
 			if (data.Market_div == targetDiv) {
 				// The market id serves as both the good's name and the store product id. Item_id
 				// is the Soomla item id.
-				goodsTemp.Add (new SingleUseVG (data.Market_id, string.Empty, data.Item_id, new PurchaseWithMarket (data.Market_id, (double)data.Cash)));
+				goodsTemp.Add (new SingleUseVG (data.Market_id, string.Empty, data.Item_id, new PurchaseWithMarket (data.Market_id, data.Cash)));
 			}
 		}
 		goods = goodsTemp.ToArray ();

@@ -59,7 +59,7 @@ public class TestStoreAsset : IStoreAssets {
 			// truncated to int.
 			if (d.Cost_type == COST_TYPE.CASH) {
 				// Cash items are bought through the store under a product id derived from Uid.
-				purchaseType = new PurchaseWithMarket (Item.GetMarketString(d.Uid), (double)d.Cost);
+				purchaseType = new PurchaseWithMarket (Item.GetMarketString(d.Uid), d.Cost);
 			} else if (d.Cost_type == COST_TYPE.GOLD) {
 				purchaseType = new PurchaseWithVirtualItem (CURRENCY_GOLD_ITEM_ID, (int)d.Cost);
 			} else if (d.Cost_type == COST_TYPE.STONE) {

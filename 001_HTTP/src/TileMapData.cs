@@ -37,23 +37,23 @@ public class TileMapData {
     /// add to it without a null check.
     /// </summary>
     public static TileMapData ImportMap(string path) {
-        TileMapData tmp = new TileMapData();
-        tmp.mpSpawnPoint = new List<Vector2>();
+        TileMapData map = new TileMapData();
+        map.mpSpawnPoint = new List<Vector2>();
         string strData = File.ReadAllText(path);
-        _importMap(ref tmp, strData);
-        return tmp;
+        _importMap(ref map, strData);
+        return map;
     }
 
     public static IEnumerator ImportMap(string path, System.Action<TileMapData> onLoadComplete) {
 
         TileMapData map = new TileMapData();
 
-        WWW test = new WWW(path);
+        WWW www = new WWW(path);
 
-        yield return test;
+        yield return www;
 
-        string error = test.error, text = test.text;
-        test.Dispose();
+        string error = www.error, text = www.text;
+        www.Dispose();
         if (!string.IsNullOrEmpty(error)) {
             onLoadComplete(null);
 

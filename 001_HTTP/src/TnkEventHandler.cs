@@ -3,7 +3,7 @@ using UnityEngine;
 using TnkAd;
 
 /// <summary>
-/// Static hooks that pass Tapjoy offerwall callbacks on to whoever has registered for them.
+/// Static hooks that pass Tnk offerwall callbacks on to whoever has registered for them.
 /// </summary>
 public class TnkEventHandler : TnkAd.EventHandler
 {

@@ -73,7 +73,7 @@ public class UIPost : MonoBehaviour
 		}
 
 		// One stamp is charged each period counted from LastPostUseTime.
-		long period = 10000000L * GameManager.STAMP_CHARGE_SECOND;
+		long period = TimeSpan.TicksPerSecond * GameManager.STAMP_CHARGE_SECOND;
 		long left = period - (now - PlayerData.instance.LastPostUseTime) % period;
 		timeText.text = FormatTime(TimeSpan.FromTicks(left));
 	}

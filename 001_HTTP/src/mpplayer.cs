@@ -59,17 +59,17 @@ public class mpplayer : MonoBehaviour, MPUpdateListener
 	/// Ignored until SetupMultiplayerGame has filled _opponentScripts. senderId must be an opponent
 	/// key added there.
 	/// </summary>
-	public void UpdateReceived(string senderId, float posX, float posY, float velX, float velY, float rotZ) {
+	public void UpdateReceived(string senderId, float posX, float posY, float velX, float velY, float rotY) {
     if (_multiplayerReady) {
       OpponentPlayer opp = _opponentScripts[senderId];
-      if (opp != null) opp.SetTransformInfomation(posX, posY, velX, velY, rotZ);
+      if (opp != null) opp.SetTransformInfomation(posX, posY, velX, velY, rotY);
     }
 	}
 
-  public void UpdateForceReceived(string senderId, float posX, float posY, float velX, float velY, float rotZ) {
+  public void UpdateForceReceived(string senderId, float posX, float posY, float velX, float velY, float rotY) {
     if (_multiplayerReady) {
       OpponentPlayer opp = _opponentScripts[senderId];
-      if (opp != null) opp.SetTransformInfomationForce(posX, posY, velX, velY, rotZ);
+      if (opp != null) opp.SetTransformInfomationForce(posX, posY, velX, velY, rotY);
     }
   }
 
