@@ -620,7 +620,7 @@ public class FacebookManager
 		Hashtable V_Param1 = new Hashtable();
 		V_Param1.Add("fuids", friends.ToArray());
 
-		APIManager.instance.StartCoroutine(APIManager.RequestCo("UserFriendsFBGetStage", V_Param1, (string r) =>
+		APIManager.instance.StartCoroutine(APIManager.RequestCo(APIManager.API_UserFriendsFBGetStage, V_Param1, (string r) =>
 		{
 			// A null response and a parse failure both report success. A leaderboard problem never
 			// fails the login flow; only Graph errors do that.
@@ -866,7 +866,7 @@ public class FacebookManager
 		V_Param1.Add("fuids", fuids);
 		V_Param1.Add("fuid", PlayerData.localuser.id);
 
-		APIManager.instance.StartCoroutine(APIManager.RequestCo("UserFriendsFBGetProgress", V_Param1, (string r) =>
+		APIManager.instance.StartCoroutine(APIManager.RequestCo(APIManager.API_UserFriendsFBGetProgress, V_Param1, (string r) =>
 		{
 			if (r == null)
 			{
@@ -917,7 +917,7 @@ public class FacebookManager
 		Hashtable V_Param1 = new Hashtable();
 		V_Param1.Add("fuid", PlayerData.localuser.id);
 
-		APIManager.instance.StartCoroutine(APIManager.RequestCo("UserGameinfo", V_Param1, (string tr) =>
+		APIManager.instance.StartCoroutine(APIManager.RequestCo(APIManager.API_UserGameinfo, V_Param1, (string tr) =>
 		{
 			if (tr == null)
 			{
@@ -995,7 +995,7 @@ public class FacebookManager
 			V_HighScore.Add("score", levelstat.clearTime);
 			V_HighScore.Add("etc", levelstat.charUID);
 			RequestData V_Request = new RequestData();
-			V_Request.api = "UserRankFBAdd";
+			V_Request.api = APIManager.API_UserRankFBAdd;
 			V_Request.data = V_HighScore;
 			V_Request.onComplete = (string r) =>
 			{

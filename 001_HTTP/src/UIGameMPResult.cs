@@ -79,50 +79,50 @@ public class UIGameMPResult : MonoBehaviour, IDialog
     /// reads dataArray[2].Gold_02. Ranks 1-8 need a player count of at least 2. Any other rank
     /// returns 0.
     /// </summary>
-    int GetRewardGold(int player, int rank)
+    int GetRewardGold(int playerCount, int rank)
     {
         if (rank == 1)
-            return rewardTable.dataArray[player - 2].Gold_01;
+            return rewardTable.dataArray[playerCount - 2].Gold_01;
         else if (rank == 2)
-            return rewardTable.dataArray[player - 2].Gold_02;
+            return rewardTable.dataArray[playerCount - 2].Gold_02;
         else if (rank == 3)
-            return rewardTable.dataArray[player - 2].Gold_03;
+            return rewardTable.dataArray[playerCount - 2].Gold_03;
         else if (rank == 4)
-            return rewardTable.dataArray[player - 2].Gold_04;
+            return rewardTable.dataArray[playerCount - 2].Gold_04;
         else if (rank == 5)
-            return rewardTable.dataArray[player - 2].Gold_05;
+            return rewardTable.dataArray[playerCount - 2].Gold_05;
         else if (rank == 6)
-            return rewardTable.dataArray[player - 2].Gold_06;
+            return rewardTable.dataArray[playerCount - 2].Gold_06;
         else if (rank == 7)
-            return rewardTable.dataArray[player - 2].Gold_07;
+            return rewardTable.dataArray[playerCount - 2].Gold_07;
         else if (rank == 8)
-            return rewardTable.dataArray[player - 2].Gold_08;
+            return rewardTable.dataArray[playerCount - 2].Gold_08;
         else if (rank == 999)
             return rewardTable.dataArray[0].Gold_r;
 
         return 0;
     }
     /// <summary>
-    /// Same row layout as GetRewardGold: row player-2, column by rank, row 0 for rank 999.
+    /// Same row layout as GetRewardGold: row playerCount-2, column by rank, row 0 for rank 999.
     /// </summary>
-    int GetRewardPoint(int player, int rank)
+    int GetRewardPoint(int playerCount, int rank)
     {
         if (rank == 1)
-            return rewardTable.dataArray[player - 2].Rank_01;
+            return rewardTable.dataArray[playerCount - 2].Rank_01;
         else if (rank == 2)
-            return rewardTable.dataArray[player - 2].Rank_02;
+            return rewardTable.dataArray[playerCount - 2].Rank_02;
         else if (rank == 3)
-            return rewardTable.dataArray[player - 2].Rank_03;
+            return rewardTable.dataArray[playerCount - 2].Rank_03;
         else if (rank == 4)
-            return rewardTable.dataArray[player - 2].Rank_04;
+            return rewardTable.dataArray[playerCount - 2].Rank_04;
         else if (rank == 5)
-            return rewardTable.dataArray[player - 2].Rank_05;
+            return rewardTable.dataArray[playerCount - 2].Rank_05;
         else if (rank == 6)
-            return rewardTable.dataArray[player - 2].Rank_06;
+            return rewardTable.dataArray[playerCount - 2].Rank_06;
         else if (rank == 7)
-            return rewardTable.dataArray[player - 2].Rank_07;
+            return rewardTable.dataArray[playerCount - 2].Rank_07;
         else if (rank == 8)
-            return rewardTable.dataArray[player - 2].Rank_08;
+            return rewardTable.dataArray[playerCount - 2].Rank_08;
         else if (rank == 999)
             return rewardTable.dataArray[0].Rank_r;
 

@@ -207,9 +207,9 @@ public class UIGameResult : MonoBehaviour, IDialog
         if (0f < clearTime)
         {
             isCountDirect = true;
-            LeanTween.value(gameObject, (float norm) =>
+            LeanTween.value(gameObject, (float value) =>
             {
-                clearTimeText.text = string.Format("{0:F2} sec", norm);
+                clearTimeText.text = string.Format("{0:F2} sec", value);
             }, 0f, clearTime, countTime)
             .setIgnoreTimeScale(true)
             .setOnComplete(() =>
@@ -256,9 +256,9 @@ public class UIGameResult : MonoBehaviour, IDialog
             // plays once per change of the rounded number: 10 gold gives at most 11 ticks across
             // 0.5 s.
             string prevText = string.Empty;
-            LeanTween.value(gameObject, (float norm) =>
+            LeanTween.value(gameObject, (float value) =>
             {
-                rewardText[0].text = Mathf.RoundToInt(norm).ToString();
+                rewardText[0].text = Mathf.RoundToInt(value).ToString();
                 if (prevText != rewardText[0].text)
                 {
                     prevText = rewardText[0].text;
@@ -279,9 +279,9 @@ public class UIGameResult : MonoBehaviour, IDialog
         {
             isCountDirect = true;
             string prevStone = string.Empty;
-            LeanTween.value(gameObject, (float norm) =>
+            LeanTween.value(gameObject, (float value) =>
             {
-                rewardText[1].text = Mathf.RoundToInt(norm).ToString();
+                rewardText[1].text = Mathf.RoundToInt(value).ToString();
                 if (prevStone != rewardText[1].text)
                 {
                     prevStone = rewardText[1].text;
@@ -301,9 +301,9 @@ public class UIGameResult : MonoBehaviour, IDialog
         {
             isCountDirect = true;
             string prevPost = string.Empty;
-            LeanTween.value(gameObject, (float norm) =>
+            LeanTween.value(gameObject, (float value) =>
             {
-                rewardText[2].text = Mathf.RoundToInt(norm).ToString();
+                rewardText[2].text = Mathf.RoundToInt(value).ToString();
                 if (prevPost != rewardText[2].text)
                 {
                     prevPost = rewardText[2].text;

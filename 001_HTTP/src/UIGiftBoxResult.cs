@@ -92,7 +92,7 @@ public class UIGiftBoxResult : MonoBehaviour
 				paramHash.Add("data", PlayerData.ConvertSaveData());
 
 				RequestData data = new RequestData();
-				data.api = "UserFBSave";
+				data.api = APIManager.API_UserFBSave;
 				data.data = paramHash;
 				data.onComplete = delegate(string r) {
 				};
@@ -196,7 +196,7 @@ public class UIGiftBoxResult : MonoBehaviour
 		// The same flag is reused to wait for the fade to complete.
 		isYieldPhase = false;
 
-		LeanTween.value (base.gameObject, delegate(float norm) {
+		LeanTween.value (gameObject, delegate(float norm) {
 			dailyRootCG.alpha = 1f - norm;
 			// The background darkens from half to full alpha while the daily panel fades out.
 			bgColor.a = 0.5f + norm*0.5f;
@@ -241,7 +241,7 @@ public class UIGiftBoxResult : MonoBehaviour
 			delegate(bonusbox_tableData s) {
 				// Only DailyPostLack draws from "dailypostlack" rows. Every other type draws from
 				// "general".
-				return s.Type == ( (int)type == (int)UIGiftBoxType.DailyPostLack ? "dailypostlack": "general");
+				return s.Type == ( type == UIGiftBoxType.DailyPostLack ? "dailypostlack": "general");
 			});
 
 		int listCount = lastDataByType.Count;
@@ -281,14 +281,14 @@ public class UIGiftBoxResult : MonoBehaviour
 		int listIdx = -1;
 		// Runs 5 to 7 seconds with easeOutQuad, so the icon slows down before stopping on the
 		// winner.
-		LeanTween.value (base.gameObject, 0f, loopIndex, UnityEngine.Random.Range(5f, 7f)).setOnUpdate (delegate(float v) {
-			int norm = (int)v % listCount;
+		LeanTween.value (gameObject, 0f, loopIndex, UnityEngine.Random.Range(5f, 7f)).setOnUpdate (delegate(float v) {
+			int rowIdx = (int)v % listCount;
 			// Sound and sprite change only when the whole-number position moves to a new row.
-			if(listIdx != norm)
+			if(listIdx != rowIdx)
 			{
 				SoundManager.Instance.PlaySFX("8", 1f);
-				rewardIcon.sprite = lastDataByType[norm].IconSprite;
-				listIdx = norm;
+				rewardIcon.sprite = lastDataByType[rowIdx].IconSprite;
+				listIdx = rowIdx;
 			}
 		}).setOnComplete ( delegate () {
 			LeanTween.delayedCall(1f, delegate() {

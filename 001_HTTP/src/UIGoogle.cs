@@ -100,11 +100,11 @@ public class UIGoogle : MonoBehaviour {
 					PlayerData.increaseAchivementLog(ACHIVEMENT_TYPE.LOGIN_GOOGLEPLAY, 1);
 					PlayerData.CheckAchivement(ACHIVEMENT_TYPE.LOGIN_GOOGLEPLAY);
 
-					UIMainControl.instance.OpenDialog(9);
+					UIMainControl.instance.OpenDialog((int)DialogIndex.MULTIPLAY);
 				}
 			});
 		} else {
-			UIMainControl.instance.OpenDialog(9);
+			UIMainControl.instance.OpenDialog((int)DialogIndex.MULTIPLAY);
 		}
 	}
 

@@ -13,7 +13,7 @@ using UnityStandardAssets.ImageEffects;
 public class UIHiddenKeyFinder : MonoBehaviour, IPointerDownHandler {
 	public bool isLeft;
 	public bool isShowing;
-	float check;
+	float hideDirection;
 	float yposition;
 	
 	void IPointerDownHandler.OnPointerDown(PointerEventData eventData) {
@@ -35,7 +35,7 @@ public class UIHiddenKeyFinder : MonoBehaviour, IPointerDownHandler {
 	// Use this for initialization
 	IEnumerator Start () {
 		// Sign of the hide offset: the left arrow parks at -130 and the right at +130.
-		check = isLeft ? -1f : 1f;
+		hideDirection = isLeft ? -1f : 1f;
 		
 		// Half the visible width in world units. The key's x minus the map offset is compared
 		// against plus and minus this value.
@@ -73,6 +73,6 @@ public class UIHiddenKeyFinder : MonoBehaviour, IPointerDownHandler {
 	void Hide(){		
 		isShowing = false;
 		LeanTween.cancel (gameObject);
-		LeanTween.move (gameObject.GetComponent<RectTransform> (), new Vector3 (( check * 130f), yposition, 0f), 0.3f);
+		LeanTween.move (gameObject.GetComponent<RectTransform> (), new Vector3 (( hideDirection * 130f), yposition, 0f), 0.3f);
 	}
 }

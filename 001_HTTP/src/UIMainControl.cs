@@ -98,8 +98,8 @@ public class UIMainControl : MonoBehaviour
 
     void Awake()
 	{
-		// -2 is SleepTimeout.SystemSetting; the device's own sleep setting applies.
-		Screen.sleepTimeout = -2;
+		// The device's own sleep setting applies.
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		instance = this;
 		isShowIntro = true;
 		introPanel.SetActive(false);
@@ -110,16 +110,16 @@ public class UIMainControl : MonoBehaviour
 		{
 			RectTransform _naviHiddenLeftRect = naviHiddenLeft.transform.GetChild(0).GetComponent<RectTransform>();
 			RectTransform _naviHiddenRightRect = naviHiddenRight.transform.GetChild(0).GetComponent<RectTransform>();
-			Vector2 _naviHiddenLeftRectSize = Vector2.one;
-			Vector2 _naviHiddenRightRectSize = Vector2.one;
-			_naviHiddenLeftRectSize = _naviHiddenLeftRect.anchoredPosition;
-			_naviHiddenRightRectSize = _naviHiddenRightRect.anchoredPosition;
+			Vector2 _naviHiddenLeftRectPos = Vector2.one;
+			Vector2 _naviHiddenRightRectPos = Vector2.one;
+			_naviHiddenLeftRectPos = _naviHiddenLeftRect.anchoredPosition;
+			_naviHiddenRightRectPos = _naviHiddenRightRect.anchoredPosition;
 			// For Japanese, both hidden nav buttons' first children are moved to y = -130; only y
 			// changes.
-			_naviHiddenLeftRectSize.y = -130.0f;
-			_naviHiddenRightRectSize.y = -130.0f;
-			_naviHiddenLeftRect.anchoredPosition = _naviHiddenLeftRectSize;
-			_naviHiddenRightRect.anchoredPosition = _naviHiddenRightRectSize;
+			_naviHiddenLeftRectPos.y = -130.0f;
+			_naviHiddenRightRectPos.y = -130.0f;
+			_naviHiddenLeftRect.anchoredPosition = _naviHiddenLeftRectPos;
+			_naviHiddenRightRect.anchoredPosition = _naviHiddenRightRectPos;
 		}
 		// -1 clears any multiplay map and player selection left from an earlier session.
 		UIMultiplay.currentMapID = -1;
@@ -281,13 +281,13 @@ public class UIMainControl : MonoBehaviour
 
     void onExecObtainText(TextMeshProUGUI targetText, int fromValue, int toValue, float period)
     {
-        // norm here is the tweened value, not 0..1; it is rounded for display.
-        LeanTween.value(targetText.gameObject, (norm) => targetText.text = Mathf.RoundToInt(norm).ToString(), fromValue, toValue, period);
+        // value is the tweened number, not 0..1; it is rounded for display.
+        LeanTween.value(targetText.gameObject, (value) => targetText.text = Mathf.RoundToInt(value).ToString(), fromValue, toValue, period);
     }
 
     void onExecObtainPostText(UIPost targetPlayerPost, int fromValue, int toValue, float period)
     {
-        LeanTween.value(targetPlayerPost.gameObject, (norm) => targetPlayerPost.UpdatePost(Mathf.RoundToInt(norm)), fromValue, toValue, period);
+        LeanTween.value(targetPlayerPost.gameObject, (value) => targetPlayerPost.UpdatePost(Mathf.RoundToInt(value)), fromValue, toValue, period);
     }
     
     /// <summary>
@@ -651,11 +651,11 @@ public class UIMainControl : MonoBehaviour
 			}
 		}
 
-		// Any open dialog is closed first, which also shows the nav buttons again; the id > 0
-		// branch then hides them. Dialog 0 keeps them shown.
+		// Any open dialog is closed first, which also shows the nav buttons again; the branch
+		// below hides them for every dialog after READY. The READY dialog keeps them shown.
 		CloseDialog();
 
-		if (id > 0)
+		if (id > (int)DialogIndex.READY)
 		{
 			btnAD.SetActive(false);
 			naviRightTOP.SetActive(false);
@@ -772,7 +772,7 @@ public class UIMainControl : MonoBehaviour
 			else
 			{
 				// ConsumePost returning 0 is taken as success; any other value shows the
-				// not-enough-stamps popup, which can open dialog 3.
+				// not-enough-stamps popup, which can open the stamp shop.
 				if (PlayerData.ConsumePost(1) == 0)
 				{
 					AdManager.Instance.ReadyToStadyFullBanner();
@@ -791,7 +791,7 @@ public class UIMainControl : MonoBehaviour
 					{
 						if (ok)
 						{
-							UIMainControl.instance.OpenDialog(3);
+							UIMainControl.instance.OpenDialog((int)DialogIndex.POSTSHOP);
 						}
 						UICommonPopup.Close();
                     });
@@ -851,7 +851,7 @@ public class UIMainControl : MonoBehaviour
 			{
 				if (ok)
 				{
-					UIMainControl.instance.OpenDialog(1);
+					UIMainControl.instance.OpenDialog((int)DialogIndex.SHOP);
 				}
 				UICommonPopup.Close();
             });

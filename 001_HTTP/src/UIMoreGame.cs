@@ -56,13 +56,13 @@ public class UIMoreGame : MonoBehaviour, IDialog
 			}
 			else
 			{
-				var t = instance.transform.Find("SelectBtn/NameText");
+				var nameText = instance.transform.Find("SelectBtn/NameText");
 				// Removing the localizer stops it from overwriting the text with the current
 				// language.
-				Destroy(t.GetComponent<LeanLocalizedTMP>());
+				Destroy(nameText.GetComponent<LeanLocalizedTMP>());
 
-				var v = LeanLocalization.Instance.Phrases.Find(s => s.Name.Equals(Datas[i].GameNameLoc));
-				t.GetComponent<TMPro.TextMeshProUGUI>().text = v.FindTranslation(sysLanguageName).Text;
+				var phrase = LeanLocalization.Instance.Phrases.Find(s => s.Name.Equals(Datas[i].GameNameLoc));
+				nameText.GetComponent<TMPro.TextMeshProUGUI>().text = phrase.FindTranslation(sysLanguageName).Text;
 			}
 			
 			{
@@ -115,9 +115,8 @@ public class UIMoreGame : MonoBehaviour, IDialog
 				// The two nested zero-delay calls put the text redraw off until after re-parenting
 				// has settled.
 				LeanTween.delayedCall(0, () => {
-					var newNameTextTMPro = nameTextTMPro;
 					LeanTween.delayedCall(0, ()=> {
-						newNameTextTMPro.SetAllDirty();
+						nameTextTMPro.SetAllDirty();
 					});
 				});
 				return true;

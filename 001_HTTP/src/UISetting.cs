@@ -93,7 +93,7 @@ public class UISetting : MonoBehaviour, IDialog
 
             // Each toggle shows that language's own name, so the label reads the same whatever the
             // current language.
-            languageToggle[i].transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = found.FindTranslation(LeanLocalization.Instance.Languages[i]).Text;
+            languageToggle[i].transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = found.FindTranslation(languageName).Text;
         }
         // Always the Google Play icons, whatever the platform.
         SocialPlatformImg.sprite = iconGooglePlay;
@@ -119,7 +119,7 @@ public class UISetting : MonoBehaviour, IDialog
             OnPush(push.isOn);
         }
 
-        // Does nothing; kept so the call order of Init stays unchanged.
+        // OnEveryPlay does nothing.
         OnEveryPlay(true);
 
         if (FB.IsLoggedIn)

@@ -128,9 +128,9 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
         }
         else
         {
-            // A unlockType of 0 means the character needs no unlock and can be bought straight
-            // away.
-            if (item.unlockType != 0)
+            // An unlockType of SHOP means the character needs no unlock and can be bought
+            // straight away.
+            if (item.unlockType != UNLOCK_TYPE.SHOP)
             {
                 if (!PlayerData.instance.UnlockCharactor.Exists(i => i == item.uid))
                 {
@@ -266,7 +266,7 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
                     d.Add("fuid", PlayerData.localuser.id);
                     d.Add("data", PlayerData.ConvertSaveData());
                     RequestData rd = new RequestData();
-                    rd.api = "UserFBSave";
+                    rd.api = APIManager.API_UserFBSave;
                     rd.data = d;
                     rd.onComplete = (r) => {
 
@@ -291,7 +291,7 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
 				string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0038"));
 				UICommonPopup.Open(txt,(ok)=>
 				{
-					if (ok) UIMainControl.instance.OpenDialog(2);
+					if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.GOLDSHOP);
 					UICommonPopup.Close();
 				});
 			}
@@ -301,7 +301,7 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
                 string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0040"));
                 UICommonPopup.Open(txt, (ok) =>
                 {
-                    if (ok) UIMainControl.instance.OpenDialog(3);
+                    if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.POSTSHOP);
                     UICommonPopup.Close();
                 });
             }
@@ -311,7 +311,7 @@ public class UIShopCharacterItem : EnhancedScrollerCellView
                 string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0039"));
                 UICommonPopup.Open(txt, (ok) =>
                 {
-                    if (ok) UIMainControl.instance.OpenDialog(1);
+                    if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.SHOP);
                     UICommonPopup.Close();
                 });
             }

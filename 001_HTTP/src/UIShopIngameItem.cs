@@ -126,7 +126,7 @@ public class UIShopIngameItem : MonoBehaviour
                      d.Add("fuid", PlayerData.localuser.id);
                      d.Add("data", PlayerData.ConvertSaveData());
                      RequestData rd = new RequestData();
-                     rd.api = "UserFBSave";
+                     rd.api = APIManager.API_UserFBSave;
                      rd.data = d;
                      rd.onComplete = (r) => {
 

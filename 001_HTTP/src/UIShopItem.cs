@@ -111,7 +111,7 @@ public class UIShopItem : MonoBehaviour
                     d.Add("fuid", PlayerData.localuser.id);
                     d.Add("data", PlayerData.ConvertSaveData());
                     RequestData rd = new RequestData();
-                    rd.api = "UserFBSave";
+                    rd.api = APIManager.API_UserFBSave;
                     rd.data = d;
                     rd.onComplete = (r) => {
 
@@ -147,7 +147,7 @@ public class UIShopItem : MonoBehaviour
                 string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0038"));
                 UICommonPopup.Open(txt, (ok) =>
                 {
-                    if (ok) UIMainControl.instance.OpenDialog(2);
+                    if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.GOLDSHOP);
                     UICommonPopup.Close();
                 });
             }
@@ -158,7 +158,7 @@ public class UIShopItem : MonoBehaviour
 				string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0040"));
                 UICommonPopup.Open(txt, (ok) =>
                 {
-                    if (ok) UIMainControl.instance.OpenDialog(3);
+                    if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.POSTSHOP);
                     UICommonPopup.Close();
                 });
             }
@@ -169,7 +169,7 @@ public class UIShopItem : MonoBehaviour
                 string txt = string.Format(LeanLocalization.GetTranslationText("l0037"), LeanLocalization.GetTranslationText("l0039"));
                 UICommonPopup.Open(txt, (ok) =>
                 {
-                    if (ok) UIMainControl.instance.OpenDialog(1);
+                    if (ok) UIMainControl.instance.OpenDialog((int)DialogIndex.SHOP);
                     UICommonPopup.Close();
                 });
             }

@@ -41,7 +41,7 @@ public class UISummaryCellView : EnhancedScrollerCellView
         btnHiddenPlay.GetComponent<Button>().onClick.AddListener(()=> {
             GameManager.currentDataIdx = currentData;
             GameManager.currentLevelIdx = -1;
-            UIMainControl.instance.OpenDialog(0);
+            UIMainControl.instance.OpenDialog((int)DialogIndex.READY);
         });        
         // Numbers start at 1, so data 0 shows as "… 1".
         textTitle.text = Lean.LeanLocalization.GetTranslationText("l0134")+" "+(currentData + 1).ToString();
