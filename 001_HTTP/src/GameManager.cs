@@ -83,7 +83,8 @@ public class GameManager : MonoBehaviour
 	public const string HIDDEN_TABLE_PATH = "table hidden_table";
 
 	// Gids the code gives a meaning. CharControl reads the terrain ones (41, 42, 50, 51, 53-55,
-	// 60-64, 84, 95-97, 99, 998) itself; these are the ones GameManager reads, the items too.
+	// 60-64, 84, 95-97, 99, 998) itself; these are the ones GameManager reads. CharControl
+	// reads the item ones too.
 	public const int GID_ITEM_PUSH_SIDE = 70;
 	public const int GID_ITEM_PUSH_UP = 71;
 	public const int GID_ITEM_SHIELD = 72;

@@ -110,10 +110,8 @@ public class UIMainControl : MonoBehaviour
 		{
 			RectTransform _naviHiddenLeftRect = naviHiddenLeft.transform.GetChild(0).GetComponent<RectTransform>();
 			RectTransform _naviHiddenRightRect = naviHiddenRight.transform.GetChild(0).GetComponent<RectTransform>();
-			Vector2 _naviHiddenLeftRectPos = Vector2.one;
-			Vector2 _naviHiddenRightRectPos = Vector2.one;
-			_naviHiddenLeftRectPos = _naviHiddenLeftRect.anchoredPosition;
-			_naviHiddenRightRectPos = _naviHiddenRightRect.anchoredPosition;
+			Vector2 _naviHiddenLeftRectPos = _naviHiddenLeftRect.anchoredPosition;
+			Vector2 _naviHiddenRightRectPos = _naviHiddenRightRect.anchoredPosition;
 			// For Japanese, both hidden nav buttons' first children are moved to y = -130; only y
 			// changes.
 			_naviHiddenLeftRectPos.y = -130.0f;
